@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using DG.Tweening;
+using UnityEngine;
+
+/// <summary>
+/// A looping dot loader. Each pass moves the dots one slot further, then rotates the slot
+/// positions.
+/// </summary>
+public class LoadingBulletScript : MonoBehaviour {
+	[SerializeField]
+	private List<Transform> _ball;
+	[SerializeField]
+	private List<Transform> _ballPos;
+
+	private void Awake () {
+		StartAnimation ();
+	}
+
+	private void OnEnable () {
+		// Slot positions are copied first, so every dot snaps to the slot with its index.
+		List<Vector3> temp = new List<Vector3> ();
+		foreach (Transform pos in _ballPos) {
+			temp.Add (pos.position);
+		}
+		for (int i = 0; i < _ball.Count; i++) {
+			_ball[i].position = temp[i];
+		}
+		StartAnimation ();
+	}
+
+	public void StartAnimation () {
+		DOTween.Kill ("Loading Bullet");
+		Sequence seq = DOTween.Sequence ();
+		seq.SetId ("Loading Bullet");
+		// The last iteration adds a callback that shifts every slot one place along. The earlier
+		// ones move dots 0 to j toward the next slot.
+		for (int j = 0; j < _ball.Count + 1; j++) {
+			if (j == _ball.Count) {
+				seq.AppendCallback (() => {
+					int temp = _ball.Count;
+					Vector3 tempPos = _ballPos[temp - 1].position;
+					for (int i = _ball.Count - 1; i >= 0; i--) {
+						Vector3 pos = _ballPos[i].position;
+						_ballPos[i].position = tempPos;
+						tempPos = pos;
+					}
+				});
+			} else {
+				int temp = j + 1;
+				temp = Mathf.Clamp (temp, 0, _ball.Count);
+				for (int i = 0; i < temp; i++) {
+					// _ballPos needs one more entry than _ball, since dot i moves to slot i + 1.
+					seq.Join (_ball[i].DOMove (_ballPos[i + 1].position, 0.2f).OnComplete (() => {
+						Vector3 tempPos = _ballPos[0].position;
+						for (int l = _ball.Count - 1; l >= 0; l--) {
+							Vector3 pos = _ballPos[l].position;
+							_ballPos[l].position = tempPos;
+							tempPos = pos;
+						}
+					}));
+				}
+			}
+		}
+		seq.SetLoops (-1);
+	}
+
+	public void StopAnimation () {
+		DOTween.Kill ("Loading Bullet");
+	}
+
+	public bool IsTweening () {
+		if (DOTween.IsTweening ("Loading Bullet")) {
+			return true;
+		} else {
+			return false;
+		}
+	}
+}
