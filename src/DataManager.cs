@@ -1009,6 +1009,99 @@ public class DataManager : MonoBehaviour
         return currentMovementQuence;
     }
 
+    #region Title and Settings
+    public bool IsStart;
+
+    public bool PauseGame
+    { get { return Time.timeScale == 0; } }
+
+    public float VolumeBGM
+    { get { return AudioController.GetCategoryVolume("BGM"); } }
+
+    public float VolumeSFX
+    { get { return AudioController.GetCategoryVolume("SFX"); } }
+
+    // undo and hint switches of the settings: 1 is off, more is on
+    public int useUndo {
+        get { return PlayerPrefs.GetInt("UseUndo", 3); }
+        set { PlayerPrefs.SetInt("UseUndo", value); }
+    }
+
+    public int useHint {
+        get { return PlayerPrefs.GetInt("UseHint", 3); }
+        set { PlayerPrefs.SetInt("UseHint", value); }
+    }
+
+    // true once the store has a paid product
+    public bool purchaseStatus
+    { get { return IAPManager.Instance.HavePurchased(); } }
+
+    // setting it keeps the language and loads its texts
+    public Languages LanguageText {
+        get {
+            return Language;
+        }
+
+        set {
+            PlayerPrefs.SetInt("Language", (int)value);
+            loadLanguagePack();
+        }
+    }
+
+    public bool HaveLanguage
+    { get { return PlayerPrefs.HasKey("Language"); } }
+
+    public bool HaveTextList
+    { get { return TextList != null && TextList.Count != 0; } }
+
+    public bool TargetDateDone
+    { get { return _today != System.DateTime.MinValue; } }
+
+    public bool HaveDoneLoadProcess
+    { get { return HaveTextList && SpritesList != null && TargetDateDone; } }
+
+    public void changeLanguage()
+    {
+        LanguageText = Language == Languages.EN ? Languages.TH : Languages.EN;
+    }
+
+    // the music of a scene by its build index, e.g. the menu plays BGM1
+    public void BGM(int argScene)
+    {
+        AudioController.PlayMusic("BGM" + argScene);
+    }
+
+    public void StopSFX()
+    {
+        AudioController.StopCategory("SFX");
+    }
+
+    public void SaveSoundData()
+    {
+        PlayerPrefs.SetInt("Music", MusicOn ? 1 : 0);
+        PlayerPrefs.SetInt("BGM", BGMOn ? 1 : 0);
+    }
+
+    // tutorial steps done, one bit a step
+    public bool getTutorialStatus(TutorialSteps argStep)
+    {
+        return (PlayerPrefs.GetInt("TutorialStatus", 0) >> (int)argStep & 1) == 1;
+    }
+
+    public void addTutorialStatus(TutorialSteps argStep)
+    {
+        PlayerPrefs.SetInt("TutorialStatus", PlayerPrefs.GetInt("TutorialStatus", 0) | 1 << (int)argStep);
+    }
+
+    // the tutorial plays the first stage of the first mode
+    public void StartTutorial()
+    {
+        ChangeMode(Modes.KingsPloyS);
+        LoadStageSaveGameData();
+        ParseStageData(1);
+    }
+    #endregion
+
     void Awake()
     {
         DontDestroyOnLoad(gameObject);

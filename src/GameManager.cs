@@ -69,7 +69,7 @@ public partial class GameManager : MonoBehaviour
                     _selectedPiece = _editorChoiceDictionary[_selectedObject.name];
                     _selectedPiece.UsePiece();
 
-                    if (_selectedPiece.ChoiceType != PieceParameter.ChoiceTypes.NotSet)
+                    if (_selectedPiece.ChoiceType != PieceParameter.ChoiceTypes.None)
                     {
                         if(_selectedPiece.ChoiceType == PieceParameter.ChoiceTypes.Piece && _selectedPiece.CharacterType == CharacterTypes.Star)
                         {

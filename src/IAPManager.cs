@@ -98,6 +98,17 @@ public class IAPManager : MonoBehaviour, IStoreListener
         return m_StoreController != null && m_StoreExtensionProvider != null;
     }
 
+    // true when the store holds a receipt for any product
+    public bool HavePurchased()
+    {
+        if (!IsInitialized())
+        {
+            return false;
+        }
+        return kProductsIDSkin.Exists(id => m_StoreController.products.WithID(id).hasReceipt)
+            || kProductsIDSkinChance.Exists(id => m_StoreController.products.WithID(id).hasReceipt);
+    }
+
     public void BuySkin(SkinType argSkinToBuy)
     {
         int skinToBuy = (int)argSkinToBuy;

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Drives the mode-selection book: toggles the browse buttons at either end and fills the open or
 /// locked page for the current StageData.StageMode.
 /// </summary>
-public class ModeContentParameter : MonoBehaviour
+public partial class ModeContentParameter : MonoBehaviour
 {
     [SerializeField] private Button _next;
     [SerializeField] private Button _prev;

@@ -50,6 +50,13 @@ public class NetManager : MonoBehaviour
         private set;
     }
 
+    // set by the caller of GetWebVersion once the check has ended
+    public bool GetWebVersionDone
+    {
+        get;
+        set;
+    }
+
     private void Awake()
     {
         DontDestroyOnLoad(gameObject);

@@ -8,7 +8,7 @@ using Firebase.Analytics;
 /// Settings toggle that unfolds a panel of buttons; raycasts stay blocked while the open or close
 /// sequence plays so taps cannot stack.
 /// </summary>
-public class SettingButton : MonoBehaviour
+public partial class SettingButton : MonoBehaviour
 {
 
 	[SerializeField]

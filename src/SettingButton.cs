@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// The settings panel. It spins the gear, slides the panel, shows localised labels, and cycles the
 /// theme and language.
 /// </summary>
-public class SettingButton : MonoBehaviour {
+public partial class SettingButton : MonoBehaviour {
     
     [SerializeField]
     private Slider _sliderMusic;
@@ -17,8 +17,6 @@ public class SettingButton : MonoBehaviour {
     private Button _undo;
     [SerializeField]
     private Button _hint;
-    [SerializeField]
-    private CanvasGroup _setting;
     [SerializeField]
     private float _buttonDescriptionWidth = 110f;
     [SerializeField]
@@ -66,28 +64,12 @@ public class SettingButton : MonoBehaviour {
 
     private bool _startTween = false;
     private bool _isTween;
-    public bool isOpened = false;
     private float _originalPos;
     private float _width;
     private float _duration;
     private float _buttonWidth;
     private RectTransform _transform;
     private Slider _themSlider;
-
-    private void Awake () {
-        int sizeX = (int) Camera.main.pixelWidth;
-        // A pixel width of 364 is treated as 405 when computing the pivot.
-        if (sizeX == 364) sizeX = 405;
-        _duration = 0.25f;
-        _startTween = false;
-        _themSlider = _setting.transform.GetComponentsInChildren<Slider> () [2];
-        _isTween = false;
-        // This moves the pivot right by the description width as a fraction of the screen, plus
-        // 0.0185. For example, 110 / 405 + 0.0185 is about 0.29.
-        GetComponent<RectTransform> ().pivot = new Vector2 (0 + _buttonDescriptionWidth / sizeX + 0.0185f, 0);
-        _transform = GetComponent<RectTransform> ();
-        _originalPos = _transform.anchoredPosition.x;
-    }
 
     private void OnEnable () {
         _title.text = DataManager.Instance.TextList["TXT1910"];
@@ -159,51 +141,6 @@ public class SettingButton : MonoBehaviour {
             GameObject.Find ("Menu Manager").GetComponent<MenuManager> ().Reset ();
         }
         DataManager.Instance.SaveSoundData ();
-    }
-
-    /// <summary>
-    /// This toggles the panel. Raycasts are blocked while the caller is mid-transition. The slide
-    /// starts only after the gear spin completes.
-    /// </summary>
-    public void TapSetting (bool _isLoading) {
-        DOTween.Kill ("Setting");
-        isOpened = !isOpened;
-        if (isOpened == true) {
-            if (!_isLoading) {
-                _setting.blocksRaycasts = true;
-            } else {
-                _setting.blocksRaycasts = false;
-            }
-            _setting.gameObject.SetActive (true);
-            DataManager.Instance.PlayAudio ("Button");
-            _transform.DOPunchRotation (new Vector3 (0, 0, _spinningMultiplier), _duration, 1).OnComplete (() => {
-                tweenSetting (_buttonWidth, _duration, true);
-
-                if (DataManager.Instance.StageData.StageMode != Modes.Daily) {
-                    // Values above 1 count as on. 1 means off, see undoToggle and hintToggle.
-                    if (DataManager.Instance.useHint > 1) {
-                        _hint.image.sprite = _onOff[1];
-                    } else {
-                        _hint.image.sprite = _onOff[0];
-                    }
-                    if (DataManager.Instance.useUndo > 1) {
-                        _undo.image.sprite = _onOff[1];
-                    } else {
-                        _undo.image.sprite = _onOff[0];
-                    }
-                }
-            });
-        } else {
-            DataManager.Instance.PlayAudio ("TapExit");
-            if (!_isLoading) {
-                _setting.blocksRaycasts = true;
-            } else {
-                _setting.blocksRaycasts = false;
-            }
-            _transform.DOPunchRotation (new Vector3 (0, 0, _spinningMultiplier), _duration, 1).OnComplete (() => {
-                tweenSetting (_originalPos, _duration, false);
-            });
-        }
     }
 
     public void tweenSetting (float size, float _duration, bool flag) {

@@ -7,7 +7,7 @@ using DG.Tweening;
 /// One skin entry in the shop list; a locked entry shows the lock icon and draws its sprite as a
 /// black silhouette.
 /// </summary>
-public class SkinButtonParameter : MonoBehaviour
+public partial class SkinButtonParameter : MonoBehaviour
 {
 	[SerializeField]
 	private Button _button;

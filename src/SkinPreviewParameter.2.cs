@@ -6,7 +6,7 @@ using DG.Tweening;
 /// Shop preview book showing the six pieces of the chosen skin, with page-turn animation and the
 /// buy or change button.
 /// </summary>
-public class SkinPreviewParameter : MonoBehaviour
+public partial class SkinPreviewParameter : MonoBehaviour
 {
 	[SerializeField]
 	private Animator _book;

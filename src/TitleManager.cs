@@ -81,7 +81,7 @@ public class TitleManager : MonoBehaviour {
 	private void Start () {
 		DataManager.Instance.BGM (_sceneNumber);
 		DataManager.Instance.StopSFX ();
-		DataManager.Instance.LoadSoundData ();
+		DataManager.Instance.LoadSettingPref ();
 		StartCoroutine (Next ());
 
 	}
@@ -107,12 +107,12 @@ public class TitleManager : MonoBehaviour {
 		// UpdateChecker can call StopAllCoroutines when offline. That stops this coroutine too,
 		// since it was started by StartCoroutine.
 		UpdateChecker ();
-		NetManager.Instance.GetWebVersionText ();
+		NetManager.Instance.GetWebVersion ((status) => { NetManager.Instance.GetWebVersionDone = status; });
 
 		// This polls one frame at a time until the version check finishes. It breaks out early
 		// only the first time the connection is found to be lost.
 		while (!NetManager.Instance.CheckVersionDone) {
-			if (!NetManager.Instance.HaveConnection) {
+			if (!NetManager.Instance.HaveCheckedWebVersion) {
 				if (_firstConnectionLose) {
 					_currentMenu = _connectionMenu;
 					_currentMenu.gameObject.SetActive (true);
@@ -128,7 +128,7 @@ public class TitleManager : MonoBehaviour {
 		}
 		// Assigning the language appears to start text loading. The following loop waits until
 		// both the text list and the language flag are set.
-		DataManager.Instance.LanguageText = DataManager.Instance.language;
+		DataManager.Instance.LanguageText = DataManager.Instance.Language;
 
 		while (!(DataManager.Instance.HaveTextList && DataManager.Instance.HaveLanguage)) {
 			yield return null;
@@ -138,9 +138,8 @@ public class TitleManager : MonoBehaviour {
 		// The target width grows in fixed steps on each stage. For example, a width of 100 with
 		// _density 2 gives (200 + 25) / 1000 = 0.225.
 		_loadingSize = (_barFill.sizeDelta.x * _density + 25) / 1000;
-		DataManager.Instance.LoadSkinData ();
-		DataManager.Instance.LoadUndoMove ();
-		DataManager.Instance.LoadGame ();
+		DataManager.Instance.LoadSprite ();
+		DataManager.Instance.LoadSaveGame ();
 
 		loading (50);
 		_loadingSize = (_barFill.sizeDelta.x * _density + 50) / 1000;
@@ -176,7 +175,7 @@ public class TitleManager : MonoBehaviour {
 		List<CanvasGroup> connectionMenu = _connectionMenu.GetComponent<ConnectionMenuParameter> ().ObjectList;
 		List<CanvasGroup> defaultMenu = _firstMenu.GetComponent<TitleMenuParameter> ().ObjectList;
 
-		if (NetManager.Instance.HaveConnection) {
+		if (NetManager.Instance.HaveCheckedWebVersion) {
 			StartCoroutine (waitingForData ());
 		} else {
 			foreach (CanvasGroup objectInMenu in connectionMenu) {
@@ -288,7 +287,7 @@ public class TitleManager : MonoBehaviour {
 		_currentMenu.gameObject.SetActive (false);
 		_currentMenu = _firstMenu;
 		_currentMenu.gameObject.SetActive (true);
-		NetManager.Instance.GetWebVersionText ();
+		NetManager.Instance.GetWebVersion ((status) => { NetManager.Instance.GetWebVersionDone = status; });
 		StartCoroutine (waitingForData ());
 	}
 
