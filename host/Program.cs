@@ -50,7 +50,7 @@ public static class Host
         {
             Root("Game Manager", typeof(GameManager));
             Root("Balloon Manager", typeof(BalloonManager));
-            Root("Tutorial Cursor", typeof(TutorialCursorScript));
+            Root("Tutorial Cursor", typeof(TutorialCursorScript), typeof(SpriteRenderer));
             GameObject filter = Root("Profanity Filter", typeof(ProfanityFilter));
             Set(filter.GetComponent<ProfanityFilter>(), "_profanityWordList", new List<TextAsset> { Resources.Load<TextAsset>("ProfanityWordList") });
         });
@@ -176,15 +176,29 @@ public static class Host
                     Wait(0.3f);
                     break;
                 case "press":
+                    // A disabled EventSystem takes no input, and a graphic that takes no raycasts lets the
+                    // touch through: the touch then selects nothing.
                     GameObject pressed = Find(rest);
-                    EventSystem.current.SetSelectedGameObject(pressed);
+                    EventSystem events = EventSystem.current;
+                    Graphic graphic = pressed.GetComponent<Graphic>();
+                    events?.SetSelectedGameObject(graphic != null && !graphic.raycastTarget ? null : pressed);
                     Camera camera = Camera.main;
                     Vector2 at = camera != null ? (Vector2)camera.WorldToScreenPoint(pressed.transform.position) : Vector2.zero;
                     Touch(at, TouchPhase.Began);
-                    EventSystem.current.SetSelectedGameObject(null);
+                    events?.SetSelectedGameObject(null);
                     break;
                 case "click":
-                    Find(rest).GetComponent<Button>().onClick.Invoke();
+                    // A click on a toggle flips it, telling its listeners; on a button it runs onClick.
+                    GameObject clicked = Find(rest);
+                    Toggle toggle = clicked.GetComponents<Toggle>().FirstOrDefault();
+                    if (toggle != null)
+                    {
+                        toggle.isOn = !toggle.isOn;
+                    }
+                    else
+                    {
+                        clicked.GetComponent<Button>().onClick.Invoke();
+                    }
                     Frame();
                     break;
                 case "call":

@@ -210,6 +210,18 @@ public class AnalyticsManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Sends the exit event when the game quits; play time counts from the main menu, so a game
+    /// quit before it sends none.
+    /// </summary>
+    private void OnApplicationQuit()
+    {
+        if (_playTime != null)
+        {
+            AddExitEvent();
+        }
+    }
+
+    /// <summary>
     /// 플레이 타임 스탑워치
     /// </summary>
     private System.Diagnostics.Stopwatch _playTime;

@@ -568,7 +568,8 @@ public class DataManager : MonoBehaviour
         }
 
         string dailyProperties = string.Empty;
-        _today = System.DateTime.Today;
+        // The day of the daily puzzle is the date at UTC+7.
+        _today = System.DateTime.UtcNow.AddHours(7).Date;
         if (!PlayerPrefs.HasKey("DailyData")) {
             dailyProperties = _today.ToString("d") + '/' + bool.FalseString;
             PlayerPrefs.SetString("DailyData", dailyProperties);
@@ -1056,6 +1057,10 @@ public class DataManager : MonoBehaviour
 
     public bool TargetDateDone
     { get { return _today != System.DateTime.MinValue; } }
+
+    // the day of the daily puzzle, as DailyData keeps it
+    public System.DateTime DailyDate
+    { get { return _previousDay; } }
 
     public bool HaveDoneLoadProcess
     { get { return HaveTextList && SpritesList != null && TargetDateDone; } }

@@ -118,8 +118,11 @@ public partial class GameManager : MonoBehaviour
         _eventSystem = DataManager.Instance.Event_System;
         _eventSystem.enabled = false;
 
+        loadDaily();
+
         // PieceParameter reads the mode in its own Awake, so it is set before anything is built.
-        CurrentMode = DataManager.Instance.StageData.StageMode;
+        // The editor (CurrentStage -2) makes a level of the mode chosen in the menu.
+        CurrentMode = DataManager.Instance.CurrentStage == -2 ? DataManager.Instance.EditorStageMode : DataManager.Instance.StageData.StageMode;
         _screenSize = _UIGroup.sizeDelta;
 
         // This assumes child order: the title first, then the description.
@@ -162,11 +165,23 @@ public partial class GameManager : MonoBehaviour
         _winContainer.gameObject.SetActive(false);
         _popUpNotification.gameObject.SetActive(false);
         _gachaPopUp.gameObject.SetActive(false);
+        // The board shows itself when its button opens it (AnimationShow).
+        _board.gameObject.SetActive(false);
 
         _board.changeSprite();
         _board.checkPiece();
 
         _stageText.text = string.Format("{0} {1}", CurrentMode.GetStageName(), DataManager.Instance.CurrentStage);
+
+        // A level by another player shows its name; the editor builds its own board.
+        if (DataManager.Instance.CurrentStage == -3) {
+            _stageText.text = DataManager.Instance.StageData.StageName;
+        } else if (DataManager.Instance.CurrentStage == -2) {
+            startEditor();
+            return;
+        }
+
+        startDaily();
 
         buildStage(DataManager.Instance.StageData);
         startStage();
@@ -448,6 +463,7 @@ public partial class GameManager : MonoBehaviour
 
             gamePlay = MovePiece;
             _gameState = GameState.Idle;
+            startTutorial();
         });
     }
 
@@ -486,6 +502,10 @@ public partial class GameManager : MonoBehaviour
         if (Physics.Raycast(_activeCamera.ScreenPointToRay(_touch.position), out _hit, 100, (1 << 12))) {
             Vector3 _pos = _hit.transform.position;
             _chara = Character.GetCharacterAt(new Vector2(_pos.x, _pos.z));
+        }
+
+        if (!tutorialAllows(_chara)) {
+            return;
         }
 
         if (_chara != null && _targetList.Contains(_chara)) {
@@ -606,6 +626,11 @@ public partial class GameManager : MonoBehaviour
 
     private void stageClear()
     {
+        if (_isEditor) {
+            clearTest();
+            return;
+        }
+
         _isCleared = true;
 
         BalloonManager.Instance.popUpBalloon(_activeCamera, Character.GetKeyCharacter(), DialogueContents.Won);
@@ -613,6 +638,12 @@ public partial class GameManager : MonoBehaviour
 
         saveStage(true);
         sendStageEvent(true);
+        showChance();
+
+        if (DataManager.Instance.CurrentStage == -3) {
+            rateCreatorStage();
+            return;
+        }
 
         _winText.text = DataManager.Instance.TextList["TXT0570"];
         _nextButton.gameObject.SetActive(hasNextStage());
@@ -636,6 +667,7 @@ public partial class GameManager : MonoBehaviour
     private void stageFailed(Character argMover)
     {
         saveStage(false);
+        showChance();
         BalloonManager.Instance.popUpBalloon(_activeCamera, argMover, DialogueContents.DoingBad);
 
         Sequence _loseSequence = DOTween.Sequence();
@@ -660,7 +692,11 @@ public partial class GameManager : MonoBehaviour
         }
 
         _isSaved = true;
-        DataManager.Instance.SaveGame(argGetStar);
+        if (_isDaily) {
+            saveDaily(argGetStar);
+        } else {
+            DataManager.Instance.SaveGame(argGetStar);
+        }
     }
 
     private void sendStageEvent(bool argStar)
@@ -732,6 +768,9 @@ public partial class GameManager : MonoBehaviour
     private void showPopUp(PopUpTypes argType)
     {
         switch (argType) {
+            case PopUpTypes.TestingNotification:
+                showTestingNotification();
+                break;
             case PopUpTypes.Exit:
                 openPopUp(DataManager.Instance.TextList["TXT0600"], DataManager.Instance.TextList["TXT0610"], BackToMenu, null);
                 break;
@@ -808,7 +847,7 @@ public partial class GameManager : MonoBehaviour
     // Back one capture. Each undo spends one of DataManager.UndoLimit.
     public void Undo()
     {
-        if (!canRewind() || _turnSnapShot.Count <= 1) {
+        if (!canRewind() || _turnSnapShot.Count <= 1 || _isDaily || !tutorialAllows(TutorialCommands.Undo)) {
             return;
         }
 
@@ -831,7 +870,7 @@ public partial class GameManager : MonoBehaviour
     // Back to the first snapshot.
     public void Restart()
     {
-        if (!canRewind() || _turnSnapShot.Count == 0) {
+        if (!canRewind() || _turnSnapShot.Count == 0 || !tutorialAllows(TutorialCommands.Restart)) {
             return;
         }
 
@@ -879,7 +918,7 @@ public partial class GameManager : MonoBehaviour
     }
 
     // Back to the menu, which opens on the stage list of CurrentStage. A stage left before its
-    // clear is saved as played.
+    // clear is saved as played; the editor goes back to the creator menu.
     public void BackToMenu()
     {
         if (DOTween.IsTweening("Leave")) {
@@ -887,10 +926,13 @@ public partial class GameManager : MonoBehaviour
         }
 
         DataManager.Instance.PlayAudio("Button");
-        if (!_isCleared) {
+        if (_isEditor) {
+            DataManager.Instance.CurrentStage = -2;
+        } else if (!_isCleared) {
             saveStage(false);
             sendStageEvent(false);
         }
+        leaveDaily();
         changeScene("MainMenu");
     }
 
@@ -908,6 +950,8 @@ public partial class GameManager : MonoBehaviour
     // Leaves the tutorial; play goes on from the board as it stands.
     public void RevertToNormalMode()
     {
+        _inTutorial = false;
+        DataManager.Instance.addTutorialStatus(TutorialSteps.GameTutorial);
         BalloonManager.Instance.closePopUpBalloon();
         gamePlay = MovePiece;
         _gameState = GameState.Idle;

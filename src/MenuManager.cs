@@ -541,9 +541,9 @@ public class MenuManager : MonoBehaviour {
 	}
 	private void generateModePageButton (UnityEngine.Object argPageSelect) {
 		_modePageImage = new List<Image> ();
-		// There is one bullet per mode before Creator, so the bullet index equals the mode's
+		// There is one bullet per mode up to Creator, so the bullet index equals the mode's
 		// integer value.
-		for (Modes i = Modes.KingsPloyS; i < Modes.Creator; i++) {
+		for (Modes i = Modes.KingsPloyS; i <= Modes.Creator; i++) {
 			Modes temp = i;
 			GameObject page = Instantiate (argPageSelect, _pageSelectionBarMode.transform) as GameObject;
 			page.name = i.ToString () + " Mode";
@@ -1145,10 +1145,12 @@ public class MenuManager : MonoBehaviour {
 	/// </summary>
 	public void Back () {
 		if (_prevMenu.Count != 0 && !_isLoading) {
+			// The menu gone back to is read now: menuEvent runs after the history is popped.
+			CanvasGroup toMenu = _prevMenu[_prevMenu.Count - 1];
 			menuEvent = () => {
-				if (_prevMenu[_prevMenu.Count - 1] == _modeSelectMenu) {
+				if (toMenu == _modeSelectMenu) {
 					_book.transform.localPosition = new Vector3 (0.75f, 0.9f, 1.2f);
-				} else if (_prevMenu[_prevMenu.Count - 1] == _mainMenu) {
+				} else if (toMenu == _mainMenu) {
 					_book.transform.localPosition = new Vector3 (0.75f, -0.6f, 1.2f);
 					_book.color = Color.white;
 				}

@@ -45,8 +45,16 @@ while (true)
     context.Response.StatusCode = answer == null ? 404 : 200;
     byte[] body = Encoding.UTF8.GetBytes(answer ?? "not found");
     context.Response.ContentType = "text/plain; charset=utf-8";
-    context.Response.OutputStream.Write(body);
-    context.Response.Close();
+    try
+    {
+        context.Response.OutputStream.Write(body);
+        context.Response.Close();
+    }
+    catch (HttpListenerException e)
+    {
+        // The client went away before the answer; the server goes on.
+        Console.WriteLine("answer not sent: " + e.Message);
+    }
 }
 
 // Fields ID, StageData (the key appended), Mode, Author; a stage ID is taken once.

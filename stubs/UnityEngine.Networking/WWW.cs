@@ -1,4 +1,4 @@
-// Stand-in for the engine's WWW and WWWForm: real HTTP through HttpClient in the background. The request goes
+// Stand-in for the engine's WWW and WWWForm: real HTTP through HttpClient, answered before the frame goes on. The request goes
 // to StandIn.ServerUrl (scheme, host and port replaced, path and query kept); unset, it fails at once as with
 // no connection.
 using System;
@@ -54,7 +54,9 @@ namespace UnityEngine
             if (target == null)
                 _result = new Result { Error = "Cannot resolve destination host" };
             else
-                Task.Run(() => fetch(target, form));
+                // The host steps frames faster than real time, so the frame waits for the answer, as if the
+                // network took no game time; otherwise NetManager's timeout would run out first.
+                Task.Run(() => fetch(target, form)).Wait();
         }
 
         private async Task fetch(string argTarget, WWWForm argForm)

@@ -28,7 +28,7 @@ namespace UnityEngine
         // The folder that holds "Resources": the copied one beside the running assembly.
         public static string dataPath => Resources.Root == null ? AppContext.BaseDirectory.TrimEnd('/', '\\') : Path.GetDirectoryName(Resources.Root.TrimEnd('/', '\\'));
         public static bool IsQuitting { get; internal set; }
-        public static void Quit() { IsQuitting = true; Debug.Log("Application.Quit"); }
+        public static void Quit() { IsQuitting = true; Debug.Log("Application.Quit"); Engine.Quit(); }
         public static void OpenURL(string argUrl) => Debug.Log("Application.OpenURL " + argUrl);
     }
 

@@ -90,6 +90,9 @@ namespace UnityEngine
             Application.IsQuitting = false;
         }
 
+        // Before the player stops, every live behaviour gets OnApplicationQuit.
+        internal static void Quit() { foreach (var c in Live()) if (c._awoken) Call(c, "OnApplicationQuit"); }
+
         static List<MonoBehaviour> Live() => _components.OfType<MonoBehaviour>().Where(c => !c._destroyed).ToList();
 
         internal static IEnumerable<Object> FindAll(Type argType) =>

@@ -69,10 +69,12 @@ namespace UnityEngine
             return null;
         }
 
-        // A type already carried by the placeholders above (or by the owner) is not made again.
+        // A type already carried by the placeholders above (or by the owner) is not made again. An
+        // engine type fills no fields of its own, so it cannot recur and is always made.
         static bool Cycle(Component argOwner, Type argType)
         {
             if (argType.IsInstanceOfType(argOwner)) return true;
+            if (argType.Assembly == _engine) return false;
             int depth = 0;
             for (var t = argOwner.transform; t != null && t.gameObject._placeholder; t = t._parent, depth++)
                 if (depth > 16 || t.gameObject._components.Any(c => argType.IsInstanceOfType(c) && !(c is Transform))) return true;
