@@ -13,7 +13,7 @@ public partial class GameManager : MonoBehaviour
     // the same result again spends no hint.
     public void Hint()
     {
-        if (_isCleared || _gameState != GameState.Idle) {
+        if (_isCleared || _gameState != GameState.Idle || _isDaily) {
             return;
         }
 

@@ -53,11 +53,14 @@ public class DailyTests
     }
 
     [Fact]
-    public void DailyRefusesUndoAndLeavingItGivesNoStar()
+    public void DailyRefusesUndoAndHintAndLeavingItGivesNoStar()
     {
         Session session = new Session(dataFolder("DailyData, s, 01/15/2030/False"));
-        session.Run(OpenDaily + ";tile 2 4;tile 3 4;wait 1;call GameManager.Undo;wait 1");
+        session.Run(OpenDaily + ";tile 2 4;tile 3 4;wait 1");
+        int hints = DataManager.Instance.HintLimit;
+        session.Run("call GameManager.Undo;call GameManager.Hint;wait 1");
         Assert.Equal(5, GameManager.Instance.CharaCount);
+        Assert.Equal(hints, DataManager.Instance.HintLimit);
 
         string output = session.Run(BackToMenu);
         Assert.Equal(0, PlayerPrefs.GetInt("Star"));

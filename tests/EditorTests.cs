@@ -2,11 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -24,35 +21,11 @@ public class EditorTests
         return session;
     }
 
-    // The built server stand-in on a free loopback port; stopped by the caller.
-    private static Process StartServer(string argFile, out int argPort)
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        argPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-
-        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "GameServer"))) {
-            dir = dir.Parent;
-        }
-        string dll = Directory.GetFiles(Path.Combine(dir.FullName, "stubs", "GameServer", "bin"), "GameServer.dll", SearchOption.AllDirectories)
-            .OrderByDescending(File.GetLastWriteTimeUtc).First();
-
-        ProcessStartInfo info = new ProcessStartInfo("dotnet", $"\"{dll}\" {argPort} \"{argFile}\"") { RedirectStandardOutput = true, UseShellExecute = false };
-        Process server = Process.Start(info);
-        ManualResetEventSlim listening = new ManualResetEventSlim();
-        server.OutputDataReceived += (argSender, argLine) => listening.Set();
-        server.BeginOutputReadLine();
-        Assert.True(listening.Wait(15000), "server did not start");
-        return server;
-    }
-
     [Fact]
     public void BuiltTestedLevelIsPublishedMasked()
     {
         string file = Path.Combine(Path.GetTempPath(), "stages-" + Guid.NewGuid().ToString("N") + ".json");
-        Process server = StartServer(file, out int port);
+        Process server = Session.StartServer(file, out int port);
         try {
             Session session = OpenEditor("WorldsGapS", () =>
             {

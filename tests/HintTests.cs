@@ -73,11 +73,8 @@ public class HintTests
     {
         // Pawn's Journey 2: two rooks, a star, and a pawn whose job the search changes.
         Session session = new Session();
-        session.Run("wait 2");
-        DataManager.Instance.StageData.StageMode = Modes.PawnsJourneyS;
-        DataManager.Instance.ParseStageData(2);
-        SceneManager.LoadScene("GamePlay");
-        session.Run("wait 2;tile 3 0;tile 1 0;wait 1.5");
+        session.OpenStage(Modes.PawnsJourneyS, 2);
+        session.Run("tile 3 0;tile 1 0;wait 1.5");
         GameManager manager = GameManager.Instance;
         MethodInfo search = typeof(GameManager).GetMethod("searchWinningLine", BindingFlags.NonPublic | BindingFlags.Instance);
 

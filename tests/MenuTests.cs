@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -234,26 +232,12 @@ public class MenuTests
     [Fact]
     public void AnOlderAppThanTheWebsShowsTheUpdatePopUp()
     {
-        // The web server stand-in, as built beside the tests, on a free loopback port.
-        string root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", ".."));
-        string build = Path.GetRelativePath(Path.Combine(root, "tests"), AppContext.BaseDirectory);
-        string server = Path.Combine(root, "stubs", "GameServer", build, "GameServer.dll");
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
         string folder = NewFolder();
         Directory.CreateDirectory(folder);
-        ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-        foreach (string arg in new[] { server, port.ToString(), Path.Combine(folder, "stages.json"), "9.9.9" })
-        {
-            start.ArgumentList.Add(arg);
-        }
-        using (Process process = Process.Start(start))
+        using (Process process = Session.StartServer(Path.Combine(folder, "stages.json"), out int port, "9.9.9"))
         {
             try
             {
-                Assert.True(process.StandardOutput.ReadLineAsync().Wait(TimeSpan.FromSeconds(20)), "the server stand-in did not start");
                 Session session = Menu(folder, null, "http://127.0.0.1:" + port);
                 Assert.Equal("Update Available", Text("Pop Up Title"));
                 session.Run("call MenuManager.Play;wait 1;call MenuManager.Yes");

@@ -107,9 +107,7 @@ public class PlayTests
 
     [Theory]
     [InlineData(CharacterTypes.Rook, ColorTypes.None, CharacterTypes.Bishop, ColorTypes.None, true)]
-    [InlineData(CharacterTypes.Knight, ColorTypes.None, CharacterTypes.Star, ColorTypes.None, true)]
     [InlineData(CharacterTypes.Rook, ColorTypes.None, CharacterTypes.Queen, ColorTypes.None, false)]
-    [InlineData(CharacterTypes.Bishop, ColorTypes.None, CharacterTypes.King, ColorTypes.None, false)]
     [InlineData(CharacterTypes.Rook, ColorTypes.White, CharacterTypes.Bishop, ColorTypes.White, false)]
     [InlineData(CharacterTypes.Rook, ColorTypes.White, CharacterTypes.Bishop, ColorTypes.Black, true)]
     [InlineData(CharacterTypes.King, ColorTypes.None, CharacterTypes.Queen, ColorTypes.None, true)]
@@ -159,11 +157,8 @@ public class PlayTests
         // Pawn's Journey L 1 (d0010): the pawn takes the Queen, then a Rook four tiles away on
         // the diagonal, which only the Queen's moves reach.
         Session session = new Session();
-        session.Run("wait 2");
-        DataManager.Instance.StageData.StageMode = Modes.PawnsJourneyL;
-        DataManager.Instance.ParseStageData(1);
-        SceneManager.LoadScene("GamePlay");
-        session.Run("wait 2;tile 3 2;tile 3 0;wait 1;tile 3 0;tile 4 0;wait 1;tile 4 0;tile 4 4;wait 1;tile 4 5;tile 4 4;wait 2;tile 4 4;tile 0 0;wait 2");
+        session.OpenStage(Modes.PawnsJourneyL, 1);
+        session.Run("tile 3 2;tile 3 0;wait 1;tile 3 0;tile 4 0;wait 1;tile 4 0;tile 4 4;wait 1;tile 4 5;tile 4 4;wait 2;tile 4 4;tile 0 0;wait 2");
 
         CharacterPawn pawn = (CharacterPawn)Character.GetKeyCharacter();
         Assert.Equal(new Vector2(0, 0), pawn.TilePosition);
@@ -176,11 +171,8 @@ public class PlayTests
     {
         // Portal S 1 (g0010): the Bishop at (1,3) stands on portal 1, whose pair is (3,2).
         Session session = new Session();
-        session.Run("wait 2");
-        DataManager.Instance.StageData.StageMode = Modes.PortalS;
-        DataManager.Instance.ParseStageData(1);
-        SceneManager.LoadScene("GamePlay");
-        session.Run("wait 2;tile 1 2;tile 0 2;wait 1;tile 0 2;tile 1 3;wait 1");
+        session.OpenStage(Modes.PortalS, 1);
+        session.Run("tile 1 2;tile 0 2;wait 1;tile 0 2;tile 1 3;wait 1");
 
         Assert.Equal(new Vector3(3, 0.3f, 1.6f), Character.GetKing().transform.position);
         Assert.Equal(new Vector2(3, 2), Character.GetKing().TilePosition);

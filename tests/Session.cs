@@ -1,6 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,6 +33,40 @@ public class Session
         StringWriter output = new StringWriter();
         Host.Run(new StringReader(argScript.Replace(';', '\n')), output);
         return output.ToString();
+    }
+
+    /// <summary>Opens a stage of a mode in GamePlay, as the menu's stage list does.</summary>
+    public void OpenStage(Modes argMode, int argStage)
+    {
+        Run("wait 2");
+        DataManager.Instance.StageData.StageMode = argMode;
+        DataManager.Instance.ParseStageData(argStage);
+        SceneManager.LoadScene("GamePlay");
+        Run("wait 2");
+    }
+
+    // The built server stand-in on a free loopback port; stopped by the caller.
+    public static Process StartServer(string argFile, out int argPort, string argVersion = "1.0.0")
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        argPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+
+        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "GameServer"))) {
+            dir = dir.Parent;
+        }
+        string dll = Directory.GetFiles(Path.Combine(dir.FullName, "stubs", "GameServer", "bin"), "GameServer.dll", SearchOption.AllDirectories)
+            .OrderByDescending(File.GetLastWriteTimeUtc).First();
+
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", $"\"{dll}\" {argPort} \"{argFile}\" {argVersion}") { RedirectStandardOutput = true, UseShellExecute = false };
+        Process server = Process.Start(info);
+        ManualResetEventSlim listening = new ManualResetEventSlim();
+        server.OutputDataReceived += (argSender, argLine) => listening.Set();
+        server.BeginOutputReadLine();
+        Assert.True(listening.Wait(15000), "server did not start");
+        return server;
     }
 
     public void AssertNoException()
