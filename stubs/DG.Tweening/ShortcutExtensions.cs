@@ -56,11 +56,6 @@ namespace DG.Tweening
             return Vector(argTarget, () => argTarget.localScale, v => argTarget.localScale = v, (f, p) => Lerp(f, argEndValue, p), argDuration);
         }
 
-        public static Tweener DOScaleX(this Transform argTarget, float argEndValue, float argDuration)
-        {
-            return Float(argTarget, () => argTarget.localScale.x, x => { Vector3 v = argTarget.localScale; v.x = x; argTarget.localScale = v; }, argEndValue, argDuration);
-        }
-
         public static Tweener DOMove(this Transform argTarget, Vector3 argEndValue, float argDuration)
         {
             return Vector(argTarget, () => argTarget.position, v => argTarget.position = v, (f, p) => Lerp(f, argEndValue, p), argDuration);
@@ -85,11 +80,6 @@ namespace DG.Tweening
         public static Tweener DOPunchScale(this Transform argTarget, Vector3 argPunch, float argDuration, int argVibrato = 10, float argElasticity = 1)
         {
             return Vector(argTarget, () => argTarget.localScale, v => argTarget.localScale = v, (f, p) => Punch(f, argPunch, p, argVibrato), argDuration);
-        }
-
-        public static Tweener DOPunchRotation(this Transform argTarget, Vector3 argPunch, float argDuration, int argVibrato = 10, float argElasticity = 1)
-        {
-            return Vector(argTarget, () => argTarget.localEulerAngles, v => argTarget.localEulerAngles = v, (f, p) => Punch(f, argPunch, p, argVibrato), argDuration);
         }
 
         public static Tweener DOAnchorPos(this RectTransform argTarget, Vector2 argEndValue, float argDuration)

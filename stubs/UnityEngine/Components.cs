@@ -27,7 +27,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string argText) { text = argText; }
         public string text { get; internal set; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text ?? "");
     }
 
     public class Renderer : Component
@@ -40,7 +39,6 @@ namespace UnityEngine
             get { if (_material == null) _material = new Material { name = name + " (Instance)" }; return _material; }
             set => _material = value;
         }
-        public Material sharedMaterial { get => _material; set => _material = value; }
     }
     public class MeshRenderer : Renderer { }
     public class SpriteRenderer : Renderer
@@ -72,12 +70,9 @@ namespace UnityEngine
     // is set to look straight down on the board (x/z plane, centred on cell 2.5, 2.5).
     public sealed class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 6;
         public float nearClipPlane { get; set; } = 0.3f;
         public Color backgroundColor { get; set; } = Color.black;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
         public float aspect => (float)Screen.width / Screen.height;
 
         public Camera()

@@ -9,7 +9,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object argMessage) => Engine.Log?.Invoke(Convert.ToString(argMessage));
-        public static void LogWarning(object argMessage) => Engine.Log?.Invoke("Warning: " + argMessage);
         public static void LogError(object argMessage) => Engine.Log?.Invoke("Error: " + argMessage);
         public static void LogException(Exception argException)
         {
@@ -102,13 +101,9 @@ namespace UnityEngine
         }
         public static IEnumerable<KeyValuePair<string, object>> All => Values;
         public static bool HasKey(string argKey) => Values.ContainsKey(argKey);
-        public static void DeleteKey(string argKey) { Values.Remove(argKey); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string argKey, int argValue) { Values[argKey] = argValue; Save(); }
-        public static void SetFloat(string argKey, float argValue) { Values[argKey] = argValue; Save(); }
         public static void SetString(string argKey, string argValue) { Values[argKey] = argValue ?? ""; Save(); }
         public static int GetInt(string argKey, int argDefault = 0) => Values.TryGetValue(argKey, out var v) && v is int i ? i : argDefault;
-        public static float GetFloat(string argKey, float argDefault = 0) => Values.TryGetValue(argKey, out var v) && v is float f ? f : argDefault;
         public static string GetString(string argKey, string argDefault = "") => Values.TryGetValue(argKey, out var v) && v is string s ? s : argDefault;
     }
 
@@ -140,7 +135,6 @@ namespace UnityEngine
             var touch = new Touch { position = argPosition, phase = argPhase, fingerId = argFingerId, deltaPosition = i >= 0 ? argPosition - _touches[i].position : Vector2.zero };
             if (i >= 0) _touches[i] = touch; else _touches.Add(touch);
         }
-        public static void ClearTouches() => _touches.Clear();
         public static void SetKeyDown(KeyCode argKey) => _keysDown.Add(argKey);
 
         internal static void EndFrame()

@@ -28,11 +28,10 @@ namespace UnityEngine
         internal static Scene _activeScene = new Scene(-1, "", false);
 
         public static void RegisterScene(int argBuildIndex, string argName, Action argBuild) => _scenes[argBuildIndex] = (argName, argBuild);
-        public static IEnumerable<(int BuildIndex, string Name)> Scenes => _scenes.Select(s => (s.Key, s.Value.Name));
 
         // Live objects of the running game in creation order (prefab templates excluded).
         public static IEnumerable<GameObject> AllObjects => _objects.Where(g => !g._destroyed).ToList();
-        public static IEnumerable<GameObject> Roots() => AllObjects.Where(g => g.transform._parent == null);
+        internal static IEnumerable<GameObject> Roots() => AllObjects.Where(g => g.transform._parent == null);
         // The first active object of that name, or, when none is active, the first of that name.
         public static GameObject FindObject(string argName, bool argActiveOnly = true) =>
             AllObjects.FirstOrDefault(g => g.name == argName && g.activeInHierarchy) ?? (argActiveOnly ? null : AllObjects.FirstOrDefault(g => g.name == argName));

@@ -145,7 +145,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random _random = new System.Random();
-        public static void InitState(int argSeed) { _random = new System.Random(argSeed); }
         // Ints: max exclusive; floats: max inclusive, as the engine's.
         public static int Range(int min, int max) => max <= min ? min : _random.Next(min, max);
         public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);

@@ -86,7 +86,6 @@ namespace UnityEngine
             }
             return current;
         }
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
         public void SetSiblingIndex(int argIndex)
         {
             if (_parent == null) return;
