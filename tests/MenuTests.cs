@@ -158,6 +158,9 @@ public class MenuTests
         Assert.Equal(0f, AudioController.GetCategoryVolume("BGM"));
         Assert.Equal("การตั้งค่า", Text("Title"));
         Assert.Equal(1, PlayerPrefs.GetInt("Theme"));
+        session.Run("click Exit;wait 1");
+        Assert.False(setting.gameObject.activeSelf);
+        Assert.Equal(310f, ((RectTransform)setting.transform).anchoredPosition.x);
         session.Run("call MenuManager.Setting;wait 1");
         Assert.False(setting.isOpened);
         SceneManager.LoadScene("MainMenu");

@@ -74,6 +74,7 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public Color backgroundColor { get; set; } = Color.black;
         public float aspect => (float)Screen.width / Screen.height;
+        public int pixelWidth => Screen.width;
 
         public Camera()
         {
