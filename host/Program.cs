@@ -34,6 +34,8 @@ public static class Host
         Engine.RegisterScene(0, "Title", () =>
         {
             Root("Data Manager", typeof(DataManager));
+            GameObject filter = Root("Profanity Filter", typeof(ProfanityFilter));
+            Set(filter.GetComponent<ProfanityFilter>(), "_profanityWordList", new List<TextAsset> { Resources.Load<TextAsset>("ProfanityWordList") });
             Root("Title Manager", typeof(TitleManager));
             GameObject screen = Root("Black Screen", typeof(ScreenScript), typeof(SpriteRenderer));
             screen.GetComponent<ScreenScript>().LoadingBullet = Bullet(screen.transform);
@@ -44,15 +46,16 @@ public static class Host
             GameObject menu = Root("Menu Manager", typeof(MenuManager));
             Set(menu.GetComponent<MenuManager>(), "_loadingBullet", Bullet(menu.transform));
             Root("UI Camera", typeof(Camera), typeof(TouchBehaviour));
-            Root("Menu Effects", typeof(RectTransform), typeof(MeshRenderer), typeof(ComponentArrowMovement), typeof(ComponentUVScrolling), typeof(RotateEffectScript));
+            GameObject effects = Root("Menu Effects", typeof(RectTransform), typeof(MeshRenderer), typeof(ComponentArrowMovement), typeof(ComponentUVScrolling), typeof(RotateEffectScript));
+            effects.GetComponent<ComponentArrowMovement>().EndValue = 40;
+            Set(effects.GetComponent<ComponentUVScrolling>(), "xSpeed", 0.1f);
+            Set(effects.GetComponent<ComponentUVScrolling>(), "ySpeed", 0.05f);
         });
         Engine.RegisterScene(2, "GamePlay", () =>
         {
             Root("Game Manager", typeof(GameManager));
             Root("Balloon Manager", typeof(BalloonManager));
             Root("Tutorial Cursor", typeof(TutorialCursorScript), typeof(SpriteRenderer));
-            GameObject filter = Root("Profanity Filter", typeof(ProfanityFilter));
-            Set(filter.GetComponent<ProfanityFilter>(), "_profanityWordList", new List<TextAsset> { Resources.Load<TextAsset>("ProfanityWordList") });
         });
         Engine.LoadScene(0);
     }
@@ -189,9 +192,15 @@ public static class Host
                     break;
                 case "click":
                     // A click on a toggle flips it, telling its listeners; on a button it runs onClick.
+                    // The engine sends no click to one that is not interactable.
                     GameObject clicked = Find(rest);
                     Toggle toggle = clicked.GetComponents<Toggle>().FirstOrDefault();
-                    if (toggle != null)
+                    Selectable selectable = (Selectable)toggle ?? clicked.GetComponent<Button>();
+                    if (selectable != null && !selectable.interactable)
+                    {
+                        argOutput.WriteLine(rest + " is not interactable");
+                    }
+                    else if (toggle != null)
                     {
                         toggle.isOn = !toggle.isOn;
                     }
@@ -224,7 +233,7 @@ public static class Host
                 case "objects":
                     foreach (GameObject go in Active())
                     {
-                        argOutput.WriteLine("  " + Engine.PathOf(go) + " " + go.transform.position);
+                        argOutput.WriteLine("  " + Engine.PathOf(go) + " " + go.transform.position + " z " + go.transform.eulerAngles.z.ToString("0.0", CultureInfo.InvariantCulture));
                     }
                     break;
                 case "prefs":

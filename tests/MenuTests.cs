@@ -67,6 +67,9 @@ public class MenuTests
         Assert.Equal(new[] { false, false, true }, stages.Select(b => b.IsLocked));
         Assert.True(stages[0].ImageStar.gameObject.activeSelf);
         Assert.False(stages[1].ImageStar.gameObject.activeSelf);
+        Assert.Contains("not interactable", session.Run("click Stage 3;wait 2"));
+        Assert.Equal("Stage Select Menu", Manager.CurrentMenu);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         session.AssertNoException();
     }
 

@@ -43,6 +43,9 @@ public class StartTests
         Assert.Contains("Play", output);
         session.Run("click Stage 1;wait 2");
         Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
+        session.Run("call GameManager.BackToMenu;wait 3;click Stage 1;wait 2");
+        Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
+        Assert.Single(Object.FindObjectsOfType<ProfanityFilter>());
         session.AssertNoException();
     }
 }
