@@ -109,4 +109,38 @@ public class EditorTests
         Assert.Contains(DataManager.Instance.TextList["TXT1490"], output);
         session.AssertNoException();
     }
+
+    [Fact]
+    public void CreatorListShowsTheServersLevelsAndALikeReachesIt()
+    {
+        // Hill: King (0,0), Bishop (1,1), Rook (0,2), liked twice and disliked once; Dale: King and Bishop.
+        string file = Path.Combine(Path.GetTempPath(), "stages-" + Guid.NewGuid().ToString("N") + ".json");
+        string rows = ",,,,,,,,/\n,,,,,,,,/\n,,,,,,,,/\n,,,,,,,,/\n/,/,/,/,/,/,/,/,/";
+        File.WriteAllText(file, JsonSerializer.Serialize(new object[] {
+            new { ID = "r2b2k0", Mode = 0, Author = "g1", Text = "Hill,4,0,Ann,,,,,/\n,,,,,,,,/\nR,,,,,,,,/\n,B,,,,,,,/\nK,,,,,,,,/\n" + rows,
+                Ratings = new { g7 = 1, g8 = 1, g9 = 0 } },
+            new { ID = "b2k0", Mode = 0, Author = "g2", Text = "Dale,4,0,Bob,,,,,/\n,,,,,,,,/\n,,,,,,,,/\n,B,,,,,,,/\nK,,,,,,,,/\n" + rows },
+        }));
+        Process server = Session.StartServer(file, out int port);
+        try {
+            Session session = new Session();
+            StandIn.ServerUrl = "http://127.0.0.1:" + port;
+            StandIn.LocalPlayer = "Tester";
+            string output = session.Run("wait 2;touch 100 100;release;call MoveScene.activateScene;wait 3;click Creator Stage Button;wait 1;call MenuManager.CreatorStageLevel;wait 3;texts");
+            Assert.Contains("Title: Hill", output);
+            Assert.Contains("Ann (2/1)", output);
+            Assert.Contains("Title: Dale", output);
+            Assert.Contains("Bob (0/0)", output);
+
+            output = session.Run("click 1. Hill;wait 3;tile 0 0;tile 1 1;wait 1;tile 1 1;tile 0 2;wait 3;texts");
+            Assert.Contains(DataManager.Instance.TextList["TXT1520"], output);
+            session.Run("call GameManager.Yes;wait 3");
+            JsonElement ratings = JsonDocument.Parse(File.ReadAllText(file)).RootElement[0].GetProperty("Ratings");
+            Assert.Equal(1, ratings.GetProperty(GoogleAPIManager.Instance.PlayerID).GetInt32());
+            session.AssertNoException();
+        } finally {
+            server.Kill(true);
+            File.Delete(file);
+        }
+    }
 }

@@ -257,4 +257,26 @@ public class MenuTests
             }
         }
     }
+
+    [Fact]
+    public void ATouchPutsTheTrailAndAPooledParticleAtItsPoint()
+    {
+        Session session = Menu(NewFolder());
+        TouchBehaviour touch = UnityEngine.Object.FindObjectOfType<TouchBehaviour>();
+        session.Run("touch 300 400;release");
+        ParticleSystem particle = Engine.FindObject("Particle:VFX_Touch").GetComponent<ParticleSystem>();
+        Vector3 onScreen = touch.GetComponent<Camera>().WorldToScreenPoint(particle.transform.position);
+        Assert.Equal(300f, onScreen.x, 2);
+        Assert.Equal(400f, onScreen.y, 2);
+        Assert.Equal(touch.TouchTrail.transform.position, particle.transform.position);
+        Assert.True(particle.isPlaying);
+
+        session.Run("wait 1.5");
+        Assert.False(particle.gameObject.activeInHierarchy);
+        session.Run("touch 700 1500;release");
+        Assert.True(particle.gameObject.activeInHierarchy);
+        Assert.Equal(touch.TouchTrail.transform.position, particle.transform.position);
+        Assert.Single(Engine.AllObjects, argObject => argObject.name == "Particle:VFX_Touch");
+        session.AssertNoException();
+    }
 }

@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -176,6 +179,41 @@ public class PlayTests
 
         Assert.Equal(new Vector3(3, 0.3f, 1.6f), Character.GetKing().transform.position);
         Assert.Equal(new Vector2(3, 2), Character.GetKing().TilePosition);
+        session.AssertNoException();
+    }
+
+    // The lines that Dialogue.xml gives a piece for a moment.
+    private static string[] Lines(CharacterTypes argType, DialogueContents argContent)
+    {
+        return XDocument.Load(Path.Combine(Resources.Root, "Dialogue.xml")).Descendants("Character")
+            .Where(argChara => (string)argChara.Attribute("characterType") == argType.ToString()).Elements("Dialogue")
+            .Where(argDialogue => (string)argDialogue.Attribute("dialogueType") == argContent.ToString()).Elements("Content")
+            .Select(argLine => argLine.Value).ToArray();
+    }
+
+    [Fact]
+    public void BalloonSaysTheKeysStartLineThenTheMoversDoingGoodLine()
+    {
+        Session session = OpenStageOne();
+        TMPro.TextMeshProUGUI balloon = Object.FindObjectOfType<BalloonBehaviour>().GetComponentInChildren<TMPro.TextMeshProUGUI>();
+        Assert.Contains(balloon.text, Lines(CharacterTypes.King, DialogueContents.Start));
+
+        // the Knight takes the Bishop, and the Rook still has a capture
+        session.Run("tile 0 3;tile 1 1;wait 1");
+        Assert.Contains(balloon.text, Lines(CharacterTypes.Knight, DialogueContents.DoingGood));
+        session.AssertNoException();
+    }
+
+    [Fact]
+    public void AStageLogsItsEventWithTheStarAndTheUndos()
+    {
+        Session session = OpenStageOne();
+        session.Run("tile 0 3;tile 1 1;wait 1;call GameManager.Undo;wait 1;tile 0 3;tile 1 1;wait 1;tile 3 1;tile 1 1;wait 1;tile 0 0;tile 1 1;wait 3");
+        Assert.Matches(new Regex("Analytics: MODE00 ModeID=MODE00 StageID=STAGE001 Get_star=Yes Duration=[0-9]+ Undo_Count=1 "), session.Log.ToString());
+
+        // a lost stage, left for the menu
+        session.Run("call GameManager.BackToMenu;wait 3;click Stage 1;wait 2;tile 0 0;tile 1 1;wait 2;call GameManager.BackToMenu;wait 1");
+        Assert.Matches(new Regex("Analytics: MODE00 ModeID=MODE00 StageID=STAGE001 Get_star=No "), session.Log.ToString());
         session.AssertNoException();
     }
 }
