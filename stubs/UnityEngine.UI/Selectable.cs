@@ -16,7 +16,7 @@ namespace UnityEngine.UI
         [SerializeField] private ColorBlock _colors = new ColorBlock { disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) };
         private Graphic _targetGraphic;
 
-        // A press on a selectable that is not interactable does nothing (the host checks it before clicking).
+        // A click on a selectable that is not interactable does nothing (the host checks it before clicking).
         public bool interactable { get { return _interactable; } set { _interactable = value; } }
         public ColorBlock colors { get { return _colors; } set { _colors = value; } }
 
