@@ -555,12 +555,9 @@ public class DataManager : MonoBehaviour
         version = PlayerPrefs.GetString("Version");
         string currentVersion = UnityEngine.Application.version;
 
-        string[] strArr1 = currentVersion.Split('.');
-        // Version parts are concatenated, not weighed, so "1.10.0" gives 1100 and "1.9.9" gives
-        // 199. Requires at least three dot-separated numeric parts.
-        int current = int.Parse(strArr1 [0] + strArr1 [1] + strArr1 [2]);
-        string[] strArr2 = version.Split('.');
-        int previous = int.Parse(strArr2 [0] + strArr2 [1] + strArr2 [2]);
+        // Version parts are compared one by one, so "1.10.0" is newer than "1.9.9".
+        System.Version current = new System.Version(currentVersion);
+        System.Version previous = new System.Version(version);
 
         if (current > previous) {
             _gotUpdated = true;
@@ -571,14 +568,15 @@ public class DataManager : MonoBehaviour
         // The day of the daily puzzle is the date at UTC+7.
         _today = System.DateTime.UtcNow.AddHours(7).Date;
         if (!PlayerPrefs.HasKey("DailyData")) {
-            dailyProperties = _today.ToString("d") + '/' + bool.FalseString;
+            dailyProperties = _today.ToString("d", System.Globalization.CultureInfo.InvariantCulture) + '/' + bool.FalseString;
             PlayerPrefs.SetString("DailyData", dailyProperties);
         }
 
         dailyProperties = PlayerPrefs.GetString("DailyData");
         string[] data = dailyProperties.Split('/');
-        // DailyData is "<date as ToString("d")>/<bool>". The parse assumes a month/day/year short
-        // date with '/' separators, giving four parts; data[3] is the done-today flag.
+        // DailyData is "<date as the invariant ToString("d")>/<bool>": a month/day/year date with
+        // '/' separators whatever the device's locale, giving four parts; data[3] is the done-today
+        // flag.
         int day = int.Parse(data [1]);
         int month = int.Parse(data [0]);
         int year = int.Parse(data [2]);
@@ -587,7 +585,7 @@ public class DataManager : MonoBehaviour
 
         // give bonus if it pass a day
         if (_today.Date > _previousDay.Date) {
-            dailyProperties = _today.ToString("d") + '/' + bool.FalseString;
+            dailyProperties = _today.ToString("d", System.Globalization.CultureInfo.InvariantCulture) + '/' + bool.FalseString;
             _previousDay = _today;
             PlayerPrefs.SetString("DailyData", dailyProperties);
 
@@ -790,7 +788,7 @@ public class DataManager : MonoBehaviour
                 ChanceCoolDown -= Random.Range(3, 6);
                 if (!_haveDoneDaily) {
                     _haveDoneDaily = true;
-                    string data = _previousDay.ToString("d") + '/' + bool.TrueString;
+                    string data = _previousDay.ToString("d", System.Globalization.CultureInfo.InvariantCulture) + '/' + bool.TrueString;
                     PlayerPrefs.SetString("DailyData", data);
                     DailyCount++;
                     Star++;

@@ -31,6 +31,13 @@ public class GoogleAPIManager : MonoBehaviour
 
     private void Awake()
     {
+        // A second manager, placed in a scene loaded again, leaves the kept one in charge.
+        if (_instance != null && _instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        _instance = this;
         // Keeps this manager alive across scene loads so sign-in state and the OneSignal handler
         // are set up only once per run.
         DontDestroyOnLoad(this);

@@ -29,17 +29,18 @@ public class LoadingBulletScript : MonoBehaviour {
 	}
 
 	public void StartAnimation () {
-		DOTween.Kill ("Loading Bullet");
+		DOTween.Kill (this);
 		Sequence seq = DOTween.Sequence ();
-		seq.SetId ("Loading Bullet");
-		// The last iteration adds a callback that shifts every slot one place along. The earlier
-		// ones move dots 0 to j toward the next slot.
+		seq.SetId (this);
+		// The last iteration adds a callback that shifts every slot one place along, the first
+		// slot going last. The earlier ones move dots 0 to j toward the next slot, one step after
+		// another.
 		for (int j = 0; j < _ball.Count + 1; j++) {
 			if (j == _ball.Count) {
 				seq.AppendCallback (() => {
-					int temp = _ball.Count;
-					Vector3 tempPos = _ballPos[temp - 1].position;
-					for (int i = _ball.Count - 1; i >= 0; i--) {
+					int temp = _ballPos.Count;
+					Vector3 tempPos = _ballPos[0].position;
+					for (int i = temp - 1; i >= 0; i--) {
 						Vector3 pos = _ballPos[i].position;
 						_ballPos[i].position = tempPos;
 						tempPos = pos;
@@ -49,15 +50,14 @@ public class LoadingBulletScript : MonoBehaviour {
 				int temp = j + 1;
 				temp = Mathf.Clamp (temp, 0, _ball.Count);
 				for (int i = 0; i < temp; i++) {
-					// _ballPos needs one more entry than _ball, since dot i moves to slot i + 1.
-					seq.Join (_ball[i].DOMove (_ballPos[i + 1].position, 0.2f).OnComplete (() => {
-						Vector3 tempPos = _ballPos[0].position;
-						for (int l = _ball.Count - 1; l >= 0; l--) {
-							Vector3 pos = _ballPos[l].position;
-							_ballPos[l].position = tempPos;
-							tempPos = pos;
-						}
-					}));
+					// _ballPos needs one more entry than _ball, since dot i moves to slot i + 1. A
+					// step's first move starts after the step before; the others join it.
+					Tween move = _ball[i].DOMove (_ballPos[i + 1].position, 0.2f);
+					if (i == 0) {
+						seq.Append (move);
+					} else {
+						seq.Join (move);
+					}
 				}
 			}
 		}
@@ -65,11 +65,11 @@ public class LoadingBulletScript : MonoBehaviour {
 	}
 
 	public void StopAnimation () {
-		DOTween.Kill ("Loading Bullet");
+		DOTween.Kill (this);
 	}
 
 	public bool IsTweening () {
-		if (DOTween.IsTweening ("Loading Bullet")) {
+		if (DOTween.IsTweening (this)) {
 			return true;
 		} else {
 			return false;

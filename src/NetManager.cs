@@ -95,6 +95,7 @@ public class NetManager : MonoBehaviour
         if (!NoInternet)
         {
             argContent(link.text.Normalize());
+            link.Dispose();
 
         }
         else {
@@ -118,7 +119,8 @@ public class NetManager : MonoBehaviour
             currentWebVersion = content;
         }));
 
-        if (currentWebVersion == "2")
+        // An answer that is not a version (an error page) counts as no connection.
+        if (currentWebVersion == "2" || !Version.TryParse(currentWebVersion, out _))
         {
             currentWebVersion = Application.version;
             HaveCheckedWebVersion = false;
@@ -127,10 +129,8 @@ public class NetManager : MonoBehaviour
             DataManager.Instance.LoadCreatorStageData();
         }
 
-        string[] versionNumber = currentWebVersion.Split('.');
-        int webVersion = int.Parse(versionNumber[0]+ versionNumber[1] + versionNumber[2]);
-        versionNumber = currentLocalVersion.Split('.');
-        int localVersion = int.Parse(versionNumber[0] + versionNumber[1] + versionNumber[2]);
+        Version webVersion = new Version(currentWebVersion);
+        Version localVersion = new Version(currentLocalVersion);
         if (webVersion <= localVersion)
         {
             CheckVersionDone = true;

@@ -57,8 +57,8 @@ public class TitleManager : MonoBehaviour {
 	/// </summary>
 	private bool _firstConnectionLose = true;
 	/// <summary>
-	/// This is the build index of the scene. Touch decrements it before LoadScene, so 0 loads index
-	/// -1 and 2 loads index 1.
+	/// This is the build index of the scene. Touch sets it to the menu's index 1 before LoadScene
+	/// from 0 or 2.
 	/// </summary>
 	private int _sceneNumber = 0;
 	private TextMeshProUGUI _percentageText;
@@ -136,16 +136,16 @@ public class TitleManager : MonoBehaviour {
 
 		loading (25);
 		// The target width grows in fixed steps on each stage. For example, a width of 100 with
-		// _density 2 gives (200 + 25) / 1000 = 0.225.
-		_loadingSize = (_barFill.sizeDelta.x * _density + 25) / 1000;
+		// _density 2 gives 200 + 25 = 225, a target width of 112.5.
+		_loadingSize = _barFill.sizeDelta.x * _density + 25;
 		DataManager.Instance.LoadSprite ();
 		DataManager.Instance.LoadSaveGame ();
 
 		loading (50);
-		_loadingSize = (_barFill.sizeDelta.x * _density + 50) / 1000;
+		_loadingSize = _barFill.sizeDelta.x * _density + 50;
 
 		loading (75);
-		_loadingSize = (_barFill.sizeDelta.x * _density + 75) / 1000;
+		_loadingSize = _barFill.sizeDelta.x * _density + 75;
 
 		while (!DataManager.Instance.TargetDateDone) {
 			yield return null;
@@ -179,9 +179,8 @@ public class TitleManager : MonoBehaviour {
 			StartCoroutine (waitingForData ());
 		} else {
 			foreach (CanvasGroup objectInMenu in connectionMenu) {
-				// Find returns null when no entry in _prevMenu matches the name, so markedList can
-				// hold nulls.
-				markedList.Add (_prevMenu.Find (x => x.name == objectInMenu.name));
+				// Only the entries in _prevMenu that match the name are marked.
+				markedList.AddRange (_prevMenu.FindAll (x => x.name == objectInMenu.name));
 			}
 			if (markedList.Count != 0) {
 				for (int i = 0; i < markedList.Count; i++) {
@@ -212,11 +211,11 @@ public class TitleManager : MonoBehaviour {
 			// default branch below always runs.
 			markedList = markedList.FindAll (x => x.name.Contains (_currentMenu.name));
 			if (markedList.Count == 0) {
-				// This aliases the serialized ObjectList instead of copying it. The Adds below and
-				// the Clear further down change the component's own list.
-				markedList = defaultMenu;
+				// This copies the serialized ObjectList, so the Adds below and the Clear further down
+				// leave the component's own list as it is.
+				markedList = new List<CanvasGroup> (defaultMenu);
 				foreach (CanvasGroup objectInMenu in defaultMenu) {
-					markedList.Add (_prevMenu.Find (x => x.name == objectInMenu.name));
+					markedList.AddRange (_prevMenu.FindAll (x => x.name == objectInMenu.name));
 				}
 				prevObject = _connectionMenu;
 				_connectionMenu.gameObject.SetActive (false);
@@ -232,8 +231,6 @@ public class TitleManager : MonoBehaviour {
 			markedList.Clear ();
 			_firstConnectionLose = false;
 		}
-		// This stops every coroutine on this component, including any running Next.
-		StopAllCoroutines ();
 	}
 
 	private void loading (int argPercentage) {
@@ -241,10 +238,10 @@ public class TitleManager : MonoBehaviour {
 		if (argPercentage == 100) {
 			_touchToReload.SetActive (true);
 		}
-		// Lerp by Time.deltaTime moves the fill only a small fraction toward the target on each
-		// call. Mathf.Lerp(0.01, 0, 0.2) is a constant 0.008-second duration.
+		// The fill tweens to the stage's width. Mathf.Lerp(0.01, 0, 0.2) is a constant 0.008-second
+		// duration.
 		Vector2 temp = new Vector2 (_loadingSize / _density, _barFill.sizeDelta.y);
-		_barFill.DOSizeDelta (Vector2.Lerp (_barFill.sizeDelta, temp, Time.deltaTime), Mathf.Lerp (0.01f, 0, 0.2f));
+		_barFill.DOSizeDelta (temp, Mathf.Lerp (0.01f, 0, 0.2f));
 	}
 
 	public void Touch () {
@@ -257,7 +254,7 @@ public class TitleManager : MonoBehaviour {
 				// This resets timeScale, because the previous scene may have left the game paused.
 				Time.timeScale = 1;
 				StopAllCoroutines ();
-				_sceneNumber -= 1;
+				_sceneNumber = 1;
 				SceneManager.LoadScene (_sceneNumber);
 			} else if (_sceneNumber == 1) {
 				// The first visit records the menu tutorial and goes to scene 2 through ++, which

@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -80,6 +85,122 @@ public class StartTests
         finally
         {
             Resources.Root = root;
+        }
+    }
+
+    private static void Set(object argOwner, string argField, object argValue)
+    {
+        argOwner.GetType().GetField(argField, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(argOwner, argValue);
+    }
+
+    private static string Text(string argName)
+    {
+        return Engine.FindObject(argName).GetComponent<TextMeshProUGUI>().text;
+    }
+
+    [Fact]
+    public void TitleLoadsOnlineWithItsMenusAndATapAfterTheVersionFillsTheBarAgain()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "stages-" + Guid.NewGuid().ToString("N") + ".json");
+        Process server = Session.StartServer(file, out int port);
+        try
+        {
+            Session session = new Session();
+            StandIn.ServerUrl = "http://127.0.0.1:" + port;
+            // a bar of 250 at a density of 2 starts 125 wide; one entry in each title menu
+            TitleManager title = UnityEngine.Object.FindObjectOfType<TitleManager>();
+            Set(title, "_loadingSize", 250f);
+            Set(title, "_density", 2f);
+            RectTransform bar = (RectTransform)Engine.FindObject("Bar Fill").transform;
+            bar.sizeDelta = new Vector2(125, bar.sizeDelta.y);
+            CanvasGroup start = new GameObject("Start").AddComponent<CanvasGroup>();
+            start.gameObject.SetActive(false);
+            List<CanvasGroup> defaultMenu = new List<CanvasGroup> { start };
+            Engine.FindObject("First Menu").GetComponent<TitleMenuParameter>().ObjectList = defaultMenu;
+            Engine.FindObject("Connection Menu").GetComponent<ConnectionMenuParameter>().ObjectList = new List<CanvasGroup> { new GameObject("Retry").AddComponent<CanvasGroup>() };
+
+            session.Run("wait 2");
+            Assert.Equal("100%", Text("Bar Text"));
+            Assert.Equal(162.5f, bar.sizeDelta.x);
+
+            // the tap starts the loading again, and the web version it waits for restores the first menu
+            session.Run("touch 100 100;release;wait 2");
+            Assert.Equal("100%", Text("Bar Text"));
+            Assert.True(start.gameObject.activeSelf);
+            Assert.Single(defaultMenu);
+            session.AssertNoException();
+        }
+        finally
+        {
+            server.Kill(true);
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void AWebVersionThatIsNoVersionCountsAsOfflineAndTheMenuOpens()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "stages-" + Guid.NewGuid().ToString("N") + ".json");
+        Process server = Session.StartServer(file, out int port, "Not Found");
+        try
+        {
+            Session session = new Session();
+            StandIn.ServerUrl = "http://127.0.0.1:" + port;
+            session.Run("wait 2;touch 100 100;release;call MoveScene.activateScene;wait 3");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.False(NetManager.Instance.HaveCheckedWebVersion);
+            session.AssertNoException();
+        }
+        finally
+        {
+            server.Kill(true);
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void TitleTouchOpensTheMenu()
+    {
+        Session session = new Session();
+        session.Run("wait 2;call TitleManager.Touch;wait 2");
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        session.AssertNoException();
+    }
+
+    [Fact]
+    public void LoadingDotsStepOneAfterAnotherAndTheSlotsGoRound()
+    {
+        Session session = new Session();
+        Func<string, float> x = argName => Engine.FindObject(argName).transform.position.x;
+        // slots at 0, 20, 40 and 60; a step is 0.2 s: the first dot has moved on, the last not yet
+        session.Run("wait 0.25");
+        Assert.Equal(20f, x("Ball 0"));
+        Assert.Equal(40f, x("Ball 2"));
+        // five passes of three steps each turn the slots five places round
+        session.Run("wait 3");
+        Assert.Equal(new[] { 20f, 40f, 60f, 0f }, Enumerable.Range(0, 4).Select(i => x("Slot " + i)));
+        session.AssertNoException();
+    }
+
+    [Fact]
+    public void ADayFirstLocaleKeepsTheDailyDate()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture, dayFirst = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        dayFirst.DateTimeFormat.ShortDatePattern = "dd.MM.yyyy";
+        dayFirst.DateTimeFormat.DateSeparator = ".";
+        CultureInfo.CurrentCulture = dayFirst;
+        try
+        {
+            Session session = new Session();
+            session.Run("wait 2");
+            DateTime today = DateTime.UtcNow.AddHours(7).Date;
+            Assert.Equal(today, DataManager.Instance.DailyDate);
+            Assert.Equal(today.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + "/False", PlayerPrefs.GetString("DailyData"));
+            session.AssertNoException();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
         }
     }
 }
