@@ -51,7 +51,7 @@ public class ProfanityFilter : MonoBehaviour
 		int length = result.Length;
 		List<int> spacePosList = new List<int>();
 		Dictionary<int, string> specialCharDict = new Dictionary<int, string>();
-		Regex regex = new Regex("[^a-zA-Z0-9\\$@\\s]");
+		Regex regex = new Regex("[^a-zA-Z0-9\\$@!\\s]");
 		StringBuilder sb = new StringBuilder();
 		// Walking backwards keeps the indexes still to be visited valid while characters are
 		// removed.
@@ -109,10 +109,11 @@ public class ProfanityFilter : MonoBehaviour
 					sb.Append(result.Substring(foundPos + forbiddenWord.Length - 1, 1));
 					string replaceToken = sb.ToString();
 					// Each match is replaced with a token of the same length, so positions in
-					// result and subResult stay aligned.
+					// result and subResult stay aligned. The search goes on after the token, which
+					// for a two-letter word is the word itself.
 					result = result.Remove(foundPos, forbiddenWord.Length).Insert(foundPos, replaceToken);
 					subResult = subResult.Remove(foundPos, forbiddenWord.Length).Insert(foundPos, replaceToken);
-					foundPos = subResult.IndexOf(forbiddenWord, System.StringComparison.Ordinal);
+					foundPos = subResult.IndexOf(forbiddenWord, foundPos + replaceToken.Length, System.StringComparison.Ordinal);
 				}
 				// Each word is searched against the unmasked text, so overlapping words can still
 				// be found.

@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -94,6 +96,18 @@ public class EditorTests
         Assert.Equal(new Vector2(2, 2), Character.GetCharacterAt(new Vector2(2, 2))?.TilePosition);
         Assert.Null(Character.GetCharacterAt(new Vector2(1, 1)));
         session.AssertNoException();
+    }
+
+    [Fact]
+    public void TheNameFilterGoesOnPastATwoLetterWordInCapitals()
+    {
+        new Session();
+        ProfanityFilter filter = ProfanityFilter.Instance;
+        ((List<string>)typeof(ProfanityFilter).GetField("_wordList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(filter)).Add("FU");
+        // a two-letter word keeps its first and last letters, so it is its own token
+        Task<string> masked = Task.Run(() => filter.FilterWord("FU Crap Hill"));
+        Assert.True(masked.Wait(5000), "the filter did not end");
+        Assert.Equal("FU C**p Hill", masked.Result);
     }
 
     [Fact]
