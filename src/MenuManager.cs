@@ -1266,6 +1266,7 @@ public class MenuManager : MonoBehaviour {
 				_parameter.gameObject.SetActive (true);
 				_allMenu.blocksRaycasts = true;
 				_isLoading = false;
+				_popUpShowUp = false;
 				_blackScreen.gameObject.SetActive (false);
 				_popUpNotificationTransform.gameObject.SetActive (false);
 			});
@@ -1903,6 +1904,7 @@ public class MenuManager : MonoBehaviour {
 				_parameter.gameObject.SetActive (true);
 				_allMenu.blocksRaycasts = true;
 				_isLoading = false;
+				_popUpShowUp = false;
 				_blackScreen.gameObject.SetActive (false);
 				_blocker.gameObject.SetActive (false);
 				_blocker.onClick.RemoveAllListeners ();

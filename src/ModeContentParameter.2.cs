@@ -69,7 +69,7 @@ public partial class ModeContentParameter : MonoBehaviour
         {
             _next.image.DOFade(0, 0.3f);
         }
-        else if (_next.image.color.a == 0)
+        else if (_next.interactable && _next.image.color.a == 0)
         {
             _next.image.DOFade(1, 0.3f);
         }
@@ -77,7 +77,7 @@ public partial class ModeContentParameter : MonoBehaviour
         {
             _prev.image.DOFade(0, 0.3f);
         }
-        else if (_prev.image.color.a == 0)
+        else if (_prev.interactable && _prev.image.color.a == 0)
         {
             _prev.image.DOFade(1, 0.3f);
         }

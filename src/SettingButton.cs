@@ -80,10 +80,13 @@ public partial class SettingButton : MonoBehaviour {
         _languageText.text = DataManager.Instance.TextList["TXT1960"];
         _themeText.text = DataManager.Instance.TextList["TXT1970"];
         _achievementText.text = DataManager.Instance.TextList["TXT1980"];
-        // OnEnable runs on every activation, so these listeners pile up and one click calls the
-        // handler several times.
+        // OnEnable runs on every activation, so the listeners it added before are removed first and
+        // one click calls each handler once.
+        _exit.onClick.RemoveAllListeners ();
         _exit.onClick.AddListener (() => { checkStatus (); });
+        _languageSprite.onClick.RemoveAllListeners ();
         _languageSprite.onClick.AddListener (() => { languageButton (); });
+        _themeSprite.onClick.RemoveAllListeners ();
         _themeSprite.onClick.AddListener (() => { themeButton (); });
 
         _sliderMusic.value = DataManager.Instance.VolumeBGM;
@@ -112,6 +115,8 @@ public partial class SettingButton : MonoBehaviour {
         _volumeSFX.text = DataManager.Instance.TextList["TXT1930"];
         _undoText.text = DataManager.Instance.TextList["TXT1940"];
         _hintText.text = DataManager.Instance.TextList["TXT1950"];
+        _languageText.text = DataManager.Instance.TextList["TXT1960"];
+        _themeText.text = DataManager.Instance.TextList["TXT1970"];
         _achievementText.text = DataManager.Instance.TextList["TXT1980"];
     }
 
@@ -219,7 +224,8 @@ public partial class SettingButton : MonoBehaviour {
     private void checkStatus () {
         DOTween.Kill ("Setting");
         DOTween.Kill ("Setting", true);
-        tweenSetting (_buttonWidth, _duration, false);
+        TapSetting (true);
+        tweenSetting (_originalPos, _duration, false);
     }
 
     private void undoToggle () {

@@ -184,8 +184,8 @@ public partial class SkinPreviewParameter : MonoBehaviour
 	/// </summary>
 	public void checkButton()
 	{
-		DOTween.Kill(_nextButton);
-		DOTween.Kill(_prevButton);
+		DOTween.Kill(_nextButton.image);
+		DOTween.Kill(_prevButton.image);
 
 		SkinType NextSkin = _choosedSkin;
 		SkinType PrevSkin = _choosedSkin;

@@ -123,9 +123,8 @@ public class TouchScript
                         _time += Time.deltaTime;
                     }
                     // This tests the movement total from earlier frames, before this frame's delta
-                    // is added. Slide is therefore set one frame late, and only horizontal travel
-                    // triggers it.
-                    if (!(_movementX <= 5f && _movementX >= -5f))
+                    // is added. Slide is therefore set one frame late, by travel along either axis.
+                    if (!(_movementX <= 5f && _movementX >= -5f) || !(_movementY <= 5f && _movementY >= -5f))
                     {
                         _gesture = Gestures.Slide;
                     }
@@ -142,9 +141,9 @@ public class TouchScript
                     Vector2 targetVelocity = new Vector2(_deltaPosX, _deltaPosY) / Time.unscaledDeltaTime;
                     _velocity = Vector2.Lerp(_velocity, targetVelocity, Time.unscaledDeltaTime * 10f);
 
-                    // The hold timer resets only when both axes have moved at least 5 px in total.
-                    // Dragging along a single axis still counts toward Hold.
-                    if ((_movementX >= 5f || _movementX <= -5f) && (_movementY >= 5f || _movementY <= -5f))
+                    // The hold timer resets once either axis has moved at least 5 px in total, so a
+                    // drag along a single axis does not count toward Hold.
+                    if ((_movementX >= 5f || _movementX <= -5f) || (_movementY >= 5f || _movementY <= -5f))
                         _holdTime = 0f;
                     else
                     {

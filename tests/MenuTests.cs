@@ -152,6 +152,7 @@ public class MenuTests
         string folder = NewFolder();
         Session session = Menu(folder);
         SettingButton setting = UnityEngine.Object.FindObjectOfType<SettingButton>();
+        float place = ((RectTransform)setting.transform).anchoredPosition.x;
         session.Run("call MenuManager.Setting;wait 1");
         Assert.True(setting.isOpened);
         session.Run("click Music;call SettingButton.SetMusic;click B GM;call SettingButton.SetBGM;click Language Sprite;click Theme Sprite;wait 1");
@@ -160,12 +161,15 @@ public class MenuTests
         Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
         Assert.Equal(0f, AudioController.GetCategoryVolume("BGM"));
         Assert.Equal("การตั้งค่า", Text("Title"));
+        Assert.Equal("ภาษา", Text("Language Text"));
+        Assert.Equal("ธีม", Text("Theme Text"));
         Assert.Equal(1, PlayerPrefs.GetInt("Theme"));
         session.Run("click Exit;wait 1");
         Assert.False(setting.gameObject.activeSelf);
-        Assert.Equal(310f, ((RectTransform)setting.transform).anchoredPosition.x);
-        session.Run("call MenuManager.Setting;wait 1");
         Assert.False(setting.isOpened);
+        Assert.Equal(place, ((RectTransform)setting.transform).anchoredPosition.x);
+        session.Run("call MenuManager.Setting;wait 1");
+        Assert.True(setting.isOpened);
         SceneManager.LoadScene("MainMenu");
         session.Run("wait 2");
         Assert.Equal("เครดิต", Text("Credits Button Text"));
@@ -173,8 +177,23 @@ public class MenuTests
         session = Menu(folder);
         Assert.Equal("เครดิต", Text("Credits Button Text"));
         Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
-        session.Run("call MenuManager.Setting;wait 1;click Theme Sprite");
+        // the panel hidden and shown again by the skin menu and back still takes one step a click
+        session.Run("call MenuManager.Theme Theme_Button;wait 2;call MenuManager.Back;wait 2;call MenuManager.Setting;wait 1;click Theme Sprite");
         Assert.Equal(2, PlayerPrefs.GetInt("Theme"));
+        session.AssertNoException();
+    }
+
+    [Fact]
+    public void AFlickUpIsASwipeAndASlowSideDragStaysASlide()
+    {
+        Session session = Menu(NewFolder());
+        session.Run("touch 540 500;move 540 700;move 540 900;release");
+        Assert.Equal(Gestures.Swipe, TouchScript.Instance.Gesture);
+        Assert.Equal(1f, TouchScript.Instance.AxisY);
+
+        // half a second, 10 px a frame
+        session.Run("wait 0.5;touch 100 960;" + string.Join(";", Enumerable.Range(1, 30).Select(i => "move " + (100 + i * 10) + " 960")));
+        Assert.Equal(Gestures.Slide, TouchScript.Instance.Gesture);
         session.AssertNoException();
     }
 
