@@ -183,7 +183,7 @@ public class NetManager : MonoBehaviour
             {
                 submitStatus = content;
             }, submitForm));
-            SubmitStatus = (SubmitStatus)int.Parse(submitStatus);
+            SubmitStatus = int.TryParse(submitStatus, out int status) ? (SubmitStatus)status : global::SubmitStatus.Failed;
         }
         else {
             SubmitStatus = global::SubmitStatus.Failed;
@@ -226,7 +226,7 @@ public class NetManager : MonoBehaviour
                 {
                     submitStatus = content;
                 }, submitForm));
-                SubmitStatus = (SubmitStatus)int.Parse(submitStatus);
+                SubmitStatus = int.TryParse(submitStatus, out int status) ? (SubmitStatus)status : global::SubmitStatus.Failed;
             }
         }
         else {
