@@ -99,15 +99,15 @@ public class EditorTests
     }
 
     [Fact]
-    public void TheNameFilterGoesOnPastATwoLetterWordInCapitals()
+    public async Task TheNameFilterGoesOnPastATwoLetterWordInCapitals()
     {
         new Session();
         ProfanityFilter filter = ProfanityFilter.Instance;
         ((List<string>)typeof(ProfanityFilter).GetField("_wordList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(filter)).Add("FU");
         // a two-letter word keeps its first and last letters, so it is its own token
         Task<string> masked = Task.Run(() => filter.FilterWord("FU Crap Hill"));
-        Assert.True(masked.Wait(5000), "the filter did not end");
-        Assert.Equal("FU C**p Hill", masked.Result);
+        Assert.Same(masked, await Task.WhenAny(masked, Task.Delay(5000)));
+        Assert.Equal("FU C**p Hill", await masked);
     }
 
     [Fact]
