@@ -119,11 +119,11 @@ public partial class GameManager : MonoBehaviour
                         // the drag ends.
                         _eventSystem.enabled = false;
                         gamePlay = null;
-                        Sequence _showPice = DOTween.Sequence();
+                        Sequence _showPiece = DOTween.Sequence();
 
-                        _showPice.Append(_selectedSprite.rectTransform.DOScale(new Vector3(0.85f, 0.85f, 1), 0.05f).SetEase(Ease.OutQuad));
-                        _showPice.Append(_selectedSprite.rectTransform.DOAnchorPos(_uiPos, 0.05f).SetEase(Ease.OutQuad));
-                        _showPice.OnComplete(() =>
+                        _showPiece.Append(_selectedSprite.rectTransform.DOScale(new Vector3(0.85f, 0.85f, 1), 0.05f).SetEase(Ease.OutQuad));
+                        _showPiece.Append(_selectedSprite.rectTransform.DOAnchorPos(_uiPos, 0.05f).SetEase(Ease.OutQuad));
+                        _showPiece.OnComplete(() =>
                         {
                             // Any change to the board invalidates an earlier hint or submit check.
                             resetSubmitStatus();
@@ -162,7 +162,7 @@ public partial class GameManager : MonoBehaviour
 
                     bool _someThingToMove = false;
 
-                    Sequence _showPice = DOTween.Sequence();
+                    Sequence _showPiece = DOTween.Sequence();
 
                     if (_chara)
                     {
@@ -182,7 +182,7 @@ public partial class GameManager : MonoBehaviour
                             CharaCount--;
                         }
 
-                        _showPice.Append(_grabbedCharacter.transform.DOScale(Vector3.zero, 0.03f).SetEase(Ease.InQuad));
+                        _showPiece.Append(_grabbedCharacter.transform.DOScale(Vector3.zero, 0.03f).SetEase(Ease.InQuad));
                     }
                     else if(TileDict.ContainsKey(TilePosition))
                     {
@@ -201,11 +201,11 @@ public partial class GameManager : MonoBehaviour
                             _normalTile.transform.SetParent(_tilesContainer);
                             _normalTile.transform.localScale = Vector3.zero;
                             
-                            _showPice.Append(_tile.transform.DOScale(Vector3.zero, 0.015f));
-                            _showPice.Append(_normalTile.transform.DOScale(_normalTileSize, 0.015f));
+                            _showPiece.Append(_tile.transform.DOScale(Vector3.zero, 0.015f));
+                            _showPiece.Append(_normalTile.transform.DOScale(_normalTileSize, 0.015f));
                             // The bookkeeping runs only after both scale tweens finish, so
                             // TileDict still holds the special tile until then.
-                            _showPice.AppendCallback(() => {
+                            _showPiece.AppendCallback(() => {
                                 _tile.transform.localScale = _normalTileSize;
                                 _tile.transform.SetParent(_tilesPoolContainer);
                                 _specialTilePool.Remove(_tile);
@@ -262,8 +262,8 @@ public partial class GameManager : MonoBehaviour
                         _eventSystem.enabled = false;
                         gamePlay = null;
 
-                        _showPice.Append(_selectedSprite.rectTransform.DOScale(new Vector3(0.85f, 0.85f, 1), 0.03f).SetEase(Ease.OutQuad));
-                        _showPice.OnComplete(() =>
+                        _showPiece.Append(_selectedSprite.rectTransform.DOScale(new Vector3(0.85f, 0.85f, 1), 0.03f).SetEase(Ease.OutQuad));
+                        _showPiece.OnComplete(() =>
                         {
                             resetSubmitStatus();
                             gamePlay = DragPiece;
@@ -407,8 +407,7 @@ public partial class GameManager : MonoBehaviour
                                     {
                                         if (_specialTilePool[i].GetTileType() == TileType.Portal)
                                         {
-                                            TilePortal _portal = _specialTilePool[i] as TilePortal;
-                                            _portalList.Add(_portal);
+                                            _portalList.Add(_specialTilePool[i] as TilePortal);
                                         }
                                     }
 
@@ -622,7 +621,7 @@ public partial class GameManager : MonoBehaviour
     /// <summary>
     /// Pawns Journey modes also need the key character. Other modes need only a king.
     /// </summary>
-    private bool hasKingOrPawn()
+    private bool hasKingAndKeyCharacter()
     {
         if (Character.GetKing() != null)
         {
@@ -667,7 +666,7 @@ public partial class GameManager : MonoBehaviour
 
     public void Submit()
     {
-        if (!hasKingOrPawn())
+        if (!hasKingAndKeyCharacter())
         {
             if (CurrentMode != Modes.PawnsJourneyL && CurrentMode != Modes.PawnsJourneyS)
             {
@@ -684,13 +683,13 @@ public partial class GameManager : MonoBehaviour
             // no empty tile was placed.
             if(CurrentMode == Modes.WorldsGapS || CurrentMode == Modes.WorldsGapL)
             {
-                int _val = 5;
+                int _startLimit = 5;
 
                 if(CurrentMode == Modes.WorldsGapL){
-                    _val = 11;
+                    _startLimit = 11;
                 }
 
-                if(_editorChoiceDictionary["Tile Empty"].Limit == _val)
+                if(_editorChoiceDictionary["Tile Empty"].Limit == _startLimit)
                 {
                     _warningText.text = DataManager.Instance.TextList["TXT1430"];
                     return;
@@ -699,14 +698,14 @@ public partial class GameManager : MonoBehaviour
 
             if(CurrentMode == Modes.PortalS || CurrentMode == Modes.PortalL)
             {
-                int _val = 4;
+                int _startLimit = 4;
 
                 if(CurrentMode == Modes.PortalL){
-                    _val = 10;
+                    _startLimit = 10;
                 }
 
                 int _leftOver = _editorChoiceDictionary["Tile Portal"].Limit;
-                if (_leftOver == _val)
+                if (_leftOver == _startLimit)
                 {
                     _warningText.text = DataManager.Instance.TextList["TXT1440"];
                     return;
@@ -749,8 +748,8 @@ public partial class GameManager : MonoBehaviour
                 {
                     Tile[] _pair = _portalPairList[0];
 
-                    bool _hasPortal = false;
-                    bool _hasEmptyField = false;
+                    bool _hasEmptyEnd = false;
+                    bool _hasOccupiedEnd = false;
 
                     // Each pair needs one end with a character and one end empty. Two occupied
                     // ends or two empty ends both fail.
@@ -760,15 +759,15 @@ public partial class GameManager : MonoBehaviour
 
                         if (_characterFound != null)
                         {
-                            _hasEmptyField = true;
+                            _hasOccupiedEnd = true;
                         }
                         else
                         {
-                            _hasPortal = true;
+                            _hasEmptyEnd = true;
                         }
                     }
 
-                    if (!_hasEmptyField || !_hasPortal)
+                    if (!_hasOccupiedEnd || !_hasEmptyEnd)
                     {
                         _portalPairList.Clear();
                         _warningText.text = DataManager.Instance.TextList["TXT1460"];
