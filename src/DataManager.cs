@@ -250,10 +250,10 @@ public class DataManager : MonoBehaviour
         int ALLMODE = 11;
         for (int i = 0; i < ALLMODE; i++) {
             // Mode folders are named 'a' onward, matching StageModeChar.
-            char index = (char)('a' + i);
+            char modeLetter = (char)('a' + i);
 
             // parsing th csv document to a string array
-            var levelFiles = Resources.LoadAll<TextAsset>("StageData/" + index);
+            var levelFiles = Resources.LoadAll<TextAsset>("StageData/" + modeLetter);
             string[] stringArrayCSV = new string[levelFiles.Length];
             for (int j = 0; j < levelFiles.Length; j++) {
                 stringArrayCSV [j] = levelFiles [j].text;
@@ -277,20 +277,20 @@ public class DataManager : MonoBehaviour
     {
         // load all current csv without header
         int ALLMODE = 11;
-        char[] delimeter = new char[1] {'\n'};
+        char[] delimiter = new char[1] {'\n'};
         for (int i = 0; i < ALLMODE; i++) {
-            char index = (char)('a' + i);
-            string filePath = Application.dataPath + "/Resources/StageData/" + index;
+            char modeLetter = (char)('a' + i);
+            string filePath = Application.dataPath + "/Resources/StageData/" + modeLetter;
 
-            var levelFiles = Resources.LoadAll<TextAsset>("StageData/" + index);
+            var levelFiles = Resources.LoadAll<TextAsset>("StageData/" + modeLetter);
             for (int j = 0; j < levelFiles.Length; j++) {
-                // Even-indexed modes get speed 4, odd ones get 6.
-                int speedMode = (i % 2 == 0) ? 4 : 6;
+                // Even-indexed modes get size 4, odd ones get 6.
+                int stageSize = (i % 2 == 0) ? 4 : 6;
                 // File name is mode letter, 3-digit stage number, then a '0'. Example: mode 'c',
                 // stage 7 gives "c0070".
-                string filename = string.Format("{0}{1:000}0", index, j + 1);
-                string[] array = levelFiles [j].text.Split(delimeter, System.StringSplitOptions.RemoveEmptyEntries);
-                string newHeader = string.Format("{0},{1},{2},{3},,,,,/", filename, speedMode, (int)i, "Developer");
+                string filename = string.Format("{0}{1:000}0", modeLetter, j + 1);
+                string[] array = levelFiles [j].text.Split(delimiter, System.StringSplitOptions.RemoveEmptyEntries);
+                string newHeader = string.Format("{0},{1},{2},{3},,,,,/", filename, stageSize, i, "Developer");
 
                 // Replaces the first non-empty line (the header) and keeps the rest of the rows.
                 array [0] = newHeader;
@@ -347,18 +347,18 @@ public class DataManager : MonoBehaviour
             List<string> columns = new List<string>();
 
             // read text by char
-            bool skip = false;
+            bool inQuotes = false;
 
             holder.Length = 0;
             for (int j = 0; j < chars.Length; j++) {
 
                 // Commas inside double quotes are kept as text; the quote chars themselves are
                 // dropped.
-                if (chars [j] == ',' && skip == false) {
+                if (chars [j] == ',' && inQuotes == false) {
                     columns.Add(holder.ToString());
                     holder.Length = 0;
                 } else if (chars [j] == '\"') {
-                    skip = !skip;
+                    inQuotes = !inQuotes;
                 } else if (chars [j] == '\\') {
                     // Backslash escapes: \n becomes a newline, \" becomes a quote and also skips
                     // the next char, any other char keeps the backslash. A trailing backslash at
@@ -435,9 +435,9 @@ public class DataManager : MonoBehaviour
             // Rerolls among skins 1 to 31 until a locked one is found; Default (0) is never
             // picked. Only reached while at least one '0' remains, so the loop ends; that '0' must
             // lie at index 1 to 31, since Default is set to '1' on first load.
-            SkinType skin = (SkinType)Random.Range(1, 32);
+            SkinType skin = (SkinType)Random.Range(1, (int)SkinType.Max);
             while (getSkinStatus(skin) == false) {
-                skin = (SkinType)Random.Range(1, 32);
+                skin = (SkinType)Random.Range(1, (int)SkinType.Max);
             }
 
             SpriteList = SpritesList [(int)skin];
@@ -580,7 +580,7 @@ public class DataManager : MonoBehaviour
         int day = int.Parse(data [1]);
         int month = int.Parse(data [0]);
         int year = int.Parse(data [2]);
-        bool boolean = bool.Parse(data [3]);
+        bool doneDaily = bool.Parse(data [3]);
         _previousDay = new System.DateTime(year, month, day);
 
         // give bonus if it pass a day
@@ -618,7 +618,7 @@ public class DataManager : MonoBehaviour
                 PlayerPrefs.SetInt("HintLimit", HintLimit);
             }
         } else {
-            _haveDoneDaily = boolean;
+            _haveDoneDaily = doneDaily;
         }
 
         DailyStarAmount = 0;
@@ -654,7 +654,7 @@ public class DataManager : MonoBehaviour
             string text = "1";
             // Produces "1" followed by one '0' per skin from Classic up to 31, leaving Default
             // (index 0) unlocked.
-            for (SkinType i = SkinType.Classic; (int)i < 32; i++) {
+            for (SkinType i = SkinType.Classic; i < SkinType.Max; i++) {
                 text += "0";
             }
 
@@ -662,11 +662,10 @@ public class DataManager : MonoBehaviour
         }
 
         UnlockedSkin = PlayerPrefs.GetString("UnlockedSkin");
-        int num = 32;
         // Pads older, shorter skin saves to 32 chars so Substring by skin index never runs past
         // the end.
-        if (num > UnlockedSkin.Length) {
-            for (SkinType i = (SkinType)UnlockedSkin.Length; (int)i < 32; i++) {
+        if ((int)SkinType.Max > UnlockedSkin.Length) {
+            for (SkinType i = (SkinType)UnlockedSkin.Length; i < SkinType.Max; i++) {
                 UnlockedSkin += "0";
             }
 
@@ -680,7 +679,7 @@ public class DataManager : MonoBehaviour
         Skin = (SkinType)PlayerPrefs.GetInt("CurrentSkin");
 
         // Falls back to Default when the stored skin is out of range or not unlocked.
-        if ((int)Skin >= 32 || UnlockedSkin.Substring((int)Skin, 1) == "0") {
+        if (Skin >= SkinType.Max || UnlockedSkin.Substring((int)Skin, 1) == "0") {
             Skin = SkinType.Default;
             PlayerPrefs.SetInt("CurrentSkin", 0);
         }
@@ -885,8 +884,7 @@ public class DataManager : MonoBehaviour
 
     public void unlock(SkinType argSkin)
     {
-        int index = (int)argSkin + 1;
-        index -= 1;
+        int index = (int)argSkin;
 
         UnlockedSkin = UnlockedSkin.Remove(index, 1);
         UnlockedSkin = UnlockedSkin.Insert(index, "1");
@@ -928,7 +926,7 @@ public class DataManager : MonoBehaviour
     public void countSkin()
     {
         SkinCount = 0;
-        for (SkinType i = SkinType.Default; (int)i < 32; i++) {
+        for (SkinType i = SkinType.Default; i < SkinType.Max; i++) {
             if (!getSkinStatus(i)) {
                 SkinCount++;
             }
@@ -962,11 +960,10 @@ public class DataManager : MonoBehaviour
         for (int i = 1; i <= MaxLevelPerMode [(int)this.StageData.StageMode]; i++) {
             ParseStageData(i);
             string id = this.StageData.CurrentStageID;
-            int number = i;
 
             // check the stage is it correct
             if (!numberList.ContainsKey(id)) {
-                numberList.Add(id, number);
+                numberList.Add(id, i);
             } else {
                 Debug.Log(string.Format("{0} Stage {1} same with Stage {2}.", ExtensionMethods.GetStageName(this.StageData.StageMode), i, numberList [id]));
             }
@@ -991,13 +988,13 @@ public class DataManager : MonoBehaviour
 
     public MovementSequence GetNextMovementSequence()
     {
-        MovementSequence currentMovementQuence = null;
+        MovementSequence currentMovementSequence = null;
         // Hands out sequences in order. The tutorial ends as soon as the list is empty, so the
         // call that returns the last sequence also clears it; calling again after that reads a
         // null _tutorialData.
         if (_tutorialData.MovementSequences.Count != 0) {
-            currentMovementQuence = _tutorialData.MovementSequences [0];
-            _tutorialData.MovementSequences.Remove(currentMovementQuence);
+            currentMovementSequence = _tutorialData.MovementSequences [0];
+            _tutorialData.MovementSequences.Remove(currentMovementSequence);
         }
 
         if (_tutorialData.MovementSequences.Count == 0) {
@@ -1005,7 +1002,7 @@ public class DataManager : MonoBehaviour
             _isInTutorial = false;
         }
 
-        return currentMovementQuence;
+        return currentMovementSequence;
     }
 
     #region Title and Settings
@@ -1128,7 +1125,7 @@ public class DataManager : MonoBehaviour
         // load all resources of skin, now we only load it from unity, not load it from away
         SpritesList = new List<Sprite[]>();
 
-        for (SkinType i = SkinType.Default; (int)i < 32; i++) {
+        for (SkinType i = SkinType.Default; i < SkinType.Max; i++) {
             // Asset names are "ATL_Chara", the two-digit skin index and the enum name; a missing
             // asset throws on result.SpriteList.
             var result = Resources.Load<SkinSprite>("ATL_Chara" + ((int)i).ToString("00") + i.ToString());
