@@ -1,5 +1,3 @@
-// TileUtility names the colours CharacterColors; it is the same type.
-global using CharacterColors = ColorTypes;
 using System.Collections.Generic;
 
 // The two name sets are one mode each: S/L are the small (4) and large (6) boards.

@@ -11,8 +11,8 @@ public static class ExtensionMethods {
         return transform as RectTransform;
     }
 
-    public static Image image(this Image sprite) {
-        return sprite as Image;
+    public static Image image(this Image image) {
+        return image;
     }
 
     public static Sprite sprite(this Button button) {

@@ -198,9 +198,9 @@ public class StageData
         {
             for (int j = 0; j < 8; j++)
             {
-                Vector2 temp = new Vector2(j, StageSize - (i + 1));
+                Vector2 tilePos = new Vector2(j, StageSize - (i + 1));
                 //if character data left and matches with current position
-                if (DataCharacter.Count != 0 && DataCharacterPosition[0] == temp)
+                if (DataCharacter.Count != 0 && DataCharacterPosition[0] == tilePos)
                 {
                     switch (DataColor[0])
                     {
@@ -240,16 +240,16 @@ public class StageData
                     DataColor.Remove(DataColor[0]);
                 }
                 //if the tile is special tile or just set the tile to be empty
-                if (DataTile.Count != 0 && DataTile.ContainsKey(temp))
+                if (DataTile.Count != 0 && DataTile.ContainsKey(tilePos))
                 {
                     // An empty cell with a tile gets "_" so the tile code starts at the same place
                     // as after a piece letter when read back.
-                    if (Character.GetCharacterAt(temp) == null)
+                    if (Character.GetCharacterAt(tilePos) == null)
                     {
                         builder.Append("_");
                     }
-                    builder.Append(DataTile[temp]);
-                    DataTile.Remove(temp);
+                    builder.Append(DataTile[tilePos]);
+                    DataTile.Remove(tilePos);
                 }
                 builder.Append(",");
             }

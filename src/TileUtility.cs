@@ -191,7 +191,7 @@ public class TileUtility
     {
         // A target is only eligible if it has a different colour or the mover has colour None. A
         // None mover may take any colour, including other None pieces.
-        if (argTarget.ColorType != argFrom.ColorType || argFrom.ColorType == CharacterColors.None)
+        if (argTarget.ColorType != argFrom.ColorType || argFrom.ColorType == ColorTypes.None)
         {
             // The default rule never takes a King, Queen or Pawn.
             if (argTarget.CharacterType == CharacterTypes.King || argTarget.CharacterType == CharacterTypes.Queen || argTarget.CharacterType == CharacterTypes.Pawn)
@@ -205,7 +205,7 @@ public class TileUtility
 
     public static bool KingCheckMovement(Character argTarget, Character argFrom)
     {
-        if (argTarget.ColorType != argFrom.ColorType || argFrom.ColorType == CharacterColors.None)
+        if (argTarget.ColorType != argFrom.ColorType || argFrom.ColorType == ColorTypes.None)
         {
             // A king may take anything except a Pawn.
             if (argTarget.CharacterType != CharacterTypes.Pawn)
@@ -219,7 +219,7 @@ public class TileUtility
 
     public static bool QueenCheckMovement(Character argTarget, Character argFrom)
     {
-        if (argTarget.ColorType != argFrom.ColorType || argFrom.ColorType == CharacterColors.None)
+        if (argTarget.ColorType != argFrom.ColorType || argFrom.ColorType == ColorTypes.None)
         {
             // A queen may take anything except a King or a Pawn.
             if (argTarget.CharacterType != CharacterTypes.King && argTarget.CharacterType != CharacterTypes.Pawn)
@@ -233,7 +233,7 @@ public class TileUtility
 
     public static bool PawnCheckMovement(Character argTarget, Character argFrom)
     {
-        if (argTarget.ColorType != argFrom.ColorType || argFrom.ColorType == CharacterColors.None)
+        if (argTarget.ColorType != argFrom.ColorType || argFrom.ColorType == ColorTypes.None)
         {
             if (argTarget.CharacterType != CharacterTypes.King)
             {
