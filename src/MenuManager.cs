@@ -171,8 +171,7 @@ public class MenuManager : MonoBehaviour {
 	/// </summary>
 	private int _maxPage {
 		get {
-			float max = _maxLevel / 16f + 0.9375f;
-			return (int) max;
+			return (int) (_maxLevel / 16f + 0.9375f);
 		}
 	}
 	private MainMenuParameter _mainMenuParts;
@@ -187,13 +186,13 @@ public class MenuManager : MonoBehaviour {
 	private RectTransform _popUpNotificationTransform;
 	private CanvasGroup _currentMenu;
 	private RectTransform _currentSkinCheck;
-	private int _stageSelectPageSize;
+	private int _stageSelectLastPage;
 	private int _stageCurrentPage;
 	private int _maxStageLevel;
-	private int _skinSelectPageSize;
+	private int _skinSelectLastPage;
 	private int _skinSelectCurrentPage;
 	private int _choosenEditorMode;
-	private int _tempPage;
+	private int _pageAtTouchStart;
 	private Vector2 _screenSize;
 	private Vector2 _velocity;
 	private bool _viewingBoard;
@@ -219,8 +218,8 @@ public class MenuManager : MonoBehaviour {
 		_modeSelectionParts = _modeSelectMenu.GetComponentInChildren<ModeContentParameter> ();
 		_skinPreviewParts = _skinPreviewMenu.GetComponent<SkinPreviewParameter> ();
 		_bookAnim = _book.gameObject.GetComponent<Animator> ();
-		_stageSelectTransform = _stageButtons.transform as RectTransform;
-		_skinSelectTransform = _skinButtons.transform as RectTransform;
+		_stageSelectTransform = _stageButtons;
+		_skinSelectTransform = _skinButtons;
 		_popUpNotificationTransform = _popUpNotification.transform.parent as RectTransform;
 		_currentMenu = _mainMenu;
 		_dailyButton.onClick.AddListener (() => {
@@ -233,8 +232,7 @@ public class MenuManager : MonoBehaviour {
 
 		// Page offsets and swipe math all use this size, so it must be read before any buttons are
 		// generated.
-		RectTransform _screenPanel = _allMenu.transform.rect ();
-		_screenSize = _screenPanel.sizeDelta;
+		_screenSize = _allMenu.transform.rect ().sizeDelta;
 
 		// Boards and the pop-up start at scale zero so their show tweens grow them from nothing.
 		_popUpNotificationTransform.localScale = Vector3.zero;
@@ -472,21 +470,20 @@ public class MenuManager : MonoBehaviour {
 	/// For example, 16 skins give a width of 0.5 × 565.5 = 282.75.
 	/// </summary>
 	private void setProgressBar () {
-		float skinMaxNumber = 32f;
+		float skinMaxNumber = (float) SkinType.Max;
 		float current = DataManager.Instance.SkinCount;
 		float to = current / skinMaxNumber;
-		float From = (current - 1) / skinMaxNumber;
+		float from = (current - 1) / skinMaxNumber;
 		float size = to * 565.5f;
 		string collectionFormat = DataManager.Instance.TextList["TXT0330"];
 
-		Vector2 temp = new Vector2 (size, _barFill.sizeDelta.y);
-		_barFill.DOSizeDelta (temp, 1).SetEase (Ease.OutCubic);
-		DOTween.To (() => From, x => {
+		_barFill.DOSizeDelta (new Vector2 (size, _barFill.sizeDelta.y), 1).SetEase (Ease.OutCubic);
+		DOTween.To (() => from, x => {
 			// {0:P} formats the fraction as a percentage, so 0.5 shows as 50.00 % in the current
 			// culture.
 			_progressPercentage.text = String.Format ("{0:P}", x);
 			_progressDescription.text = String.Format (collectionFormat, x * skinMaxNumber, skinMaxNumber);
-			From = x;
+			from = x;
 		}, to, 1).SetEase (Ease.OutQuint);
 
 
@@ -503,26 +500,26 @@ public class MenuManager : MonoBehaviour {
 		_stagePageImage = new List<Image> ();
 		_button = new List<ButtonParameter> ();
 		for (int i = 0; i < _maxPage; i++) {
-			int tempPage = i;
+			int pageIndex = i;
 			GameObject page = Instantiate (argPageSelect, _pageSelectionBarStage.transform) as GameObject;
 			page.name = "Page " + (i + 1);
 			_stagePageImage.Add (page.GetComponentsInChildren<Image> () [1]);
 			page.GetComponent<Button> ().onClick.AddListener (() => {
-				ChangePage (tempPage, ref _stageCurrentPage, _stageSelectTransform, _stagePageImage);
+				ChangePage (pageIndex, ref _stageCurrentPage, _stageSelectTransform, _stagePageImage);
 			});
 			for (int y = 0; y <= 3; y++) {
 				for (int x = 0; x <= 3; x++) {
 					currLevel++;
-					page = Instantiate (_stageSelectButton, _stageButtons.transform) as GameObject;
-					_button.Add (page.GetComponent<ButtonParameter> ());
+					GameObject stageButton = Instantiate (_stageSelectButton, _stageButtons.transform) as GameObject;
+					_button.Add (stageButton.GetComponent<ButtonParameter> ());
 					_button[_button.Count - 1].Text.text = currLevel.ToString ();
 					_button[_button.Count - 1].Text.gameObject.SetActive (false);
 					_button[_button.Count - 1].ImageStar.gameObject.SetActive (false);
-					RectTransform buttonRect = page.transform as RectTransform;
+					RectTransform buttonRect = stageButton.transform as RectTransform;
 					// Pages are one screen width apart. Buttons are spaced 160 apart horizontally
 					// and 162 vertically, starting from the offset.
 					buttonRect.anchoredPosition = new Vector2 (_screenSize.x * i + offset + x * 160, -295 - y * 162);
-					page.name = "Stage " + currLevel.ToString ();
+					stageButton.name = "Stage " + currLevel.ToString ();
 					int stageNumber = currLevel;
 					// Indexing by currLevel - 1 matches _button.Count - 1 only because exactly one
 					// button is added per level.
@@ -557,12 +554,12 @@ public class MenuManager : MonoBehaviour {
 
 	private void generateCreatorSelectionItem () {
 		_creatorStageChoices = new Dictionary<Modes, GameObject> ();
-		UnityEngine.Object argButton = Resources.Load ("Prefabs/UI/Creator Mode Selection");
+		UnityEngine.Object choicePrefab = Resources.Load ("Prefabs/UI/Creator Mode Selection");
 		// Creator choices cover the modes before Daily. Locked modes are hidden until BuyMode
 		// enables them.
 		for (Modes i = Modes.KingsPloyS; i < Modes.Daily; i++) {
 			Modes temp = i;
-			GameObject page = Instantiate (argButton, _chooseModeBoardContent.transform) as GameObject;
+			GameObject page = Instantiate (choicePrefab, _chooseModeBoardContent.transform) as GameObject;
 			page.name = temp.ToString () + " Mode";
 			page.GetComponent<Button> ().onClick.AddListener (() => {
 				Editor (temp);
@@ -590,15 +587,15 @@ public class MenuManager : MonoBehaviour {
 		_skinPageImage = new List<Image> ();
 		_skinButton = new List<SkinButtonParameter> ();
 		// The cast truncates 8.75 to 8. The decrement makes this the last page index, 7.
-		_skinSelectPageSize = (int) numberSize;
-		_skinSelectPageSize--;
-		for (int page = 0; page <= _skinSelectPageSize; page++) {
-			int tempPage = page;
+		_skinSelectLastPage = (int) numberSize;
+		_skinSelectLastPage--;
+		for (int page = 0; page <= _skinSelectLastPage; page++) {
+			int pageIndex = page;
 			GameObject _page = Instantiate (argPageSelect, _pageSelectionBarSkin.transform) as GameObject;
 				_page.name = "Page " + (page + 1);
 			_skinPageImage.Add (_page.GetComponentsInChildren<Image> () [1]);
 			_page.GetComponent<Button> ().onClick.AddListener (() => {
-				ChangePage (tempPage, ref _skinSelectCurrentPage, _skinSelectTransform, _skinPageImage);
+				ChangePage (pageIndex, ref _skinSelectCurrentPage, _skinSelectTransform, _skinPageImage);
 			});
 			for (int y = 0; y < 2; y++) {
 				for (int x = 0; x < 2; x++) {
@@ -634,15 +631,14 @@ public class MenuManager : MonoBehaviour {
 	/// PlayCreatorStage.
 	/// </summary>
 	private void generateCreatorStageButton () {
-		int page = 0;
 		UnityEngine.Object _buttonObject = Resources.Load ("Prefabs/UI/Creator Stage Button");
 		Transform parentTransform = _creatorStageSelectMenu.transform.GetChild (0);
 		for (int i = 0; i < DataManager.Instance.CreatorStagesData.Count; i++) {
 			int index = i;
-			GameObject _page = (GameObject) Instantiate (_buttonObject, parentTransform);
-			_page.name = (i + 1).ToString () + ". " + DataManager.Instance.CreatorStagesData[i].StageName;
-			CreatorStageButton _button = _page.GetComponent<CreatorStageButton> ();
-			_button.InitializeButton (DataManager.Instance.CreatorStagesData[index],
+			GameObject stageButton = (GameObject) Instantiate (_buttonObject, parentTransform);
+			stageButton.name = (i + 1).ToString () + ". " + DataManager.Instance.CreatorStagesData[i].StageName;
+			CreatorStageButton creatorButton = stageButton.GetComponent<CreatorStageButton> ();
+			creatorButton.InitializeButton (DataManager.Instance.CreatorStagesData[index],
 				() => {
 					PlayCreatorStage (index);
 				});
@@ -655,8 +651,8 @@ public class MenuManager : MonoBehaviour {
 	/// the stages past _maxLevel, and shows the counts.
 	/// </summary>
 	private void enableButton () {
-		int count = 0;
-		int starCount = 0;
+		int clearedCount = 0;
+		int playedCount = 0;
 
 		_maxLevel = DataManager.Instance.MaxLevelPerMode[(int) DataManager.Instance.StageData.StageMode];
 		DataManager.Instance.LoadStageSaveGameData ();
@@ -673,13 +669,13 @@ public class MenuManager : MonoBehaviour {
 				if (i <= _button.Count - 1) {
 					_button[i].IsLocked = false;
 					if (DataManager.Instance.FullCompleteStage.Substring (i, 1) != "0") {
-						starCount++;
+						playedCount++;
 						_button[i].ImageStar.gameObject.SetActive (true);
 						// A digit d selects _star[d - 1], so digits must be from 1 to the length
 						// of _star.
 						_button[i].ImageStar.sprite = _star[int.Parse (DataManager.Instance.FullCompleteStage.Substring (i, 1)) - 1];
 						if (DataManager.Instance.FullCompleteStage.Substring (i, 1) == "1") {
-							count++;
+							clearedCount++;
 						}
 					}
 				}
@@ -702,13 +698,13 @@ public class MenuManager : MonoBehaviour {
 			}
 		}
 
-		_stageSelectPageSize = _maxPage - 1;
+		_stageSelectLastPage = _maxPage - 1;
 
 		if (DataManager.Instance.StageData.StageMode != Modes.Creator) {
 			// The first text counts stages rated "1". The second counts every stage with any
 			// rating, both out of _maxLevel.
-			_modeSelectionParts.LeftPage.StarParameter.text = count.ToString ("00") + "/" + _maxLevel.ToString ("00");
-			_modeSelectionParts.LeftPage.StageParameter.text = starCount.ToString ("00") + "/" + _maxLevel.ToString ("00");
+			_modeSelectionParts.LeftPage.StarParameter.text = clearedCount.ToString ("00") + "/" + _maxLevel.ToString ("00");
+			_modeSelectionParts.LeftPage.StageParameter.text = playedCount.ToString ("00") + "/" + _maxLevel.ToString ("00");
 		} else {
 			_modeSelectionParts.LeftPage.StarParameter.text = "??/??";
 			_modeSelectionParts.LeftPage.StageParameter.text = "??/??";
@@ -721,12 +717,12 @@ public class MenuManager : MonoBehaviour {
 		// IsDaily is forced true before it is read, so the first branch never runs. The flag is
 		// reset to false afterwards.
 		DataManager.Instance.IsDaily = true;
-		bool argIsDaily = DataManager.Instance.IsDaily;
-		if (argIsDaily == false) {
+		bool isDaily = DataManager.Instance.IsDaily;
+		if (isDaily == false) {
 			_dailyButton.image.sprite = dailyButtonSprites[1];
 			_dailyButtonTitle.text = DataManager.Instance.TextList["TXT0250"];
 			_dailyButtonDescription.text = DataManager.Instance.TextList["TXT0260"];
-		} else if (argIsDaily == true) {
+		} else if (isDaily == true) {
 			_dailyButton.image.sprite = dailyButtonSprites[0];
 			_dailyButtonTitle.text = DataManager.Instance.TextList["TXT0230"];
 			_dailyButtonDescription.text = DataManager.Instance.TextList["TXT0240"];
@@ -1246,8 +1242,8 @@ public class MenuManager : MonoBehaviour {
 			seq.Append (_blackScreen.DOFade (0, 0.2f).SetEase (Ease.OutFlash));
 			// Each mode has its own bit, 2 to the power of its value. For example, BigS (3) gives
 			// 8.
-			int flag = (int) Mathf.Pow (2, (float) DataManager.Instance.StageData.StageMode);
-			DataManager.Instance.addMode (flag);
+			int modeBit = (int) Mathf.Pow (2, (float) DataManager.Instance.StageData.StageMode);
+			DataManager.Instance.addMode (modeBit);
 			DataManager.Instance.SaveGame (false);
 			_starText.text = DataManager.Instance.Star.ToString ();
 			_modeSelectionParts.ChangeContent ();
@@ -1464,8 +1460,8 @@ public class MenuManager : MonoBehaviour {
 		}
 
 		if (modeNotification) {
-			int flag = DataManager.Instance.StageData.StageMode.GetModePrice ();
-			if (DataManager.Instance.Star < flag) {
+			int modePrice = DataManager.Instance.StageData.StageMode.GetModePrice ();
+			if (DataManager.Instance.Star < modePrice) {
 				DataManager.Instance.PlayAudio ("Error");
 				_popUpTitle.text = DataManager.Instance.TextList["TXT0550"];
 				_popUpDesc.text = DataManager.Instance.TextList["TXT0560"];
@@ -1526,11 +1522,11 @@ public class MenuManager : MonoBehaviour {
 		DOTween.Kill ("Bubble Moving", true);
 		Sequence seq = DOTween.Sequence ();
 		seq.SetId ("Bubble Moving");
-		Color temp = new Color32 (171, 171, 171, 255);
+		Color dimColor = new Color32 (171, 171, 171, 255);
 		if (argCurrentPage < argPage) {
 			for (int i = argCurrentPage; i < argPage; i++) {
 				seq.Append (
-					argList[i].DOColor (temp, argDuration / ((argPage - argCurrentPage) + 1))
+					argList[i].DOColor (dimColor, argDuration / ((argPage - argCurrentPage) + 1))
 				);
 				seq.Join (
 					argList[i].rectTransform.parent.DOScale (new Vector3 (0.7f, 0.7f, 1f), argDuration / ((argPage - argCurrentPage) + 1))
@@ -1545,7 +1541,7 @@ public class MenuManager : MonoBehaviour {
 		} else if (argCurrentPage > argPage) {
 			for (int i = argCurrentPage; i > argPage; i--) {
 				seq.Append (
-					argList[i].DOColor (temp, argDuration / ((argCurrentPage - argPage) + 1))
+					argList[i].DOColor (dimColor, argDuration / ((argCurrentPage - argPage) + 1))
 				);
 				seq.Join (
 					argList[i].rectTransform.parent.DOScale (new Vector3 (0.7f, 0.7f, 1f), argDuration / ((argCurrentPage - argPage) + 1))
@@ -1560,7 +1556,7 @@ public class MenuManager : MonoBehaviour {
 		}
 		seq.OnComplete (() => {
 			foreach (Image image in argList) {
-				image.color = temp;
+				image.color = dimColor;
 				image.rectTransform.parent.localScale = new Vector3 (0.7f, 0.7f, 1f);
 			}
 			argList[argPage].color = Color.white;
@@ -1569,34 +1565,33 @@ public class MenuManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// This handles drag, swipe and failed gestures on paged content. argPageSize is the last page
-	/// index, and _tempPage holds the page at the start of the touch.
+	/// This handles drag, swipe and failed gestures on paged content. argLastPage is the last page
+	/// index, and _pageAtTouchStart holds the page at the start of the touch.
 	/// </summary>
-	public void movePage (ref int argCurrentPage, int argPageSize, RectTransform argMenuTransform, List<Image> argImage) {
+	public void movePage (ref int argCurrentPage, int argLastPage, RectTransform argMenuTransform, List<Image> argImage) {
 		if (TouchScript.Instance.Gesture != Gestures.Nothing) {
-			int tempPage = argCurrentPage + 1;
-			int tempPage2 = argCurrentPage - 1;
+			int nextPage = argCurrentPage + 1;
+			int previousPage = argCurrentPage - 1;
 			// The page under the view, rounded to nearest. For example, an x of -1.6 screens gives
 			// page 2.
 			int currPage = (int) ((-argMenuTransform.anchoredPosition.x / _screenSize.x) + 0.5f);
-			if (tempPage > argPageSize) {
-				tempPage = argPageSize + 1;
+			if (nextPage > argLastPage) {
+				nextPage = argLastPage + 1;
 			}
-			if (tempPage2 < 0) {
-				tempPage2 = -1;
+			if (previousPage < 0) {
+				previousPage = -1;
 			}
 			switch (TouchScript.Instance.Gesture) {
 				case Gestures.Slide:
 					_eventSystem.enabled = false;
 					// DeltaPositionX is a fraction of the screen, so it is scaled to pixels.
-					Vector2 temp = new Vector2 (argMenuTransform.anchoredPosition.x + (_screenSize.x * TouchScript.Instance.DeltaPositionX), argMenuTransform.anchoredPosition.y);
-					argMenuTransform.anchoredPosition = temp;
-					if (currPage == tempPage && tempPage != argPageSize + 1) {
-						resizeBubble (tempPage, argCurrentPage, argImage, 0.2f);
-						argCurrentPage = tempPage;
-					} else if (currPage == tempPage2 && tempPage2 != -1) {
-						resizeBubble (tempPage2, argCurrentPage, argImage, 0.2f);
-						argCurrentPage = tempPage2;
+					argMenuTransform.anchoredPosition = new Vector2 (argMenuTransform.anchoredPosition.x + (_screenSize.x * TouchScript.Instance.DeltaPositionX), argMenuTransform.anchoredPosition.y);
+					if (currPage == nextPage && nextPage != argLastPage + 1) {
+						resizeBubble (nextPage, argCurrentPage, argImage, 0.2f);
+						argCurrentPage = nextPage;
+					} else if (currPage == previousPage && previousPage != -1) {
+						resizeBubble (previousPage, argCurrentPage, argImage, 0.2f);
+						argCurrentPage = previousPage;
 					}
 					break;
 				case Gestures.Swipe:
@@ -1604,24 +1599,24 @@ public class MenuManager : MonoBehaviour {
 						if (TouchScript.Instance.AxisX == 1f) {
 							// One page per touch: the step happens only if the drag has not
 							// already changed the page.
-							if (_tempPage == argCurrentPage && tempPage2 != -1) {
-								argMenuTransform.DOAnchorPosX (-_screenSize.x * tempPage2, 0.2f);
-								resizeBubble (tempPage2, argCurrentPage, argImage, 0.2f);
-								argCurrentPage = tempPage2;
+							if (_pageAtTouchStart == argCurrentPage && previousPage != -1) {
+								argMenuTransform.DOAnchorPosX (-_screenSize.x * previousPage, 0.2f);
+								resizeBubble (previousPage, argCurrentPage, argImage, 0.2f);
+								argCurrentPage = previousPage;
 							} else {
 								argMenuTransform.DOAnchorPosX (-_screenSize.x * argCurrentPage, 0.2f);
 							}
 						} else if (TouchScript.Instance.AxisX == -1f) {
-							if (_tempPage == argCurrentPage && tempPage != argPageSize + 1) {
-								argMenuTransform.DOAnchorPosX (-_screenSize.x * tempPage, 0.2f);
-								resizeBubble (tempPage, argCurrentPage, argImage, 0.2f);
-								argCurrentPage = tempPage;
+							if (_pageAtTouchStart == argCurrentPage && nextPage != argLastPage + 1) {
+								argMenuTransform.DOAnchorPosX (-_screenSize.x * nextPage, 0.2f);
+								resizeBubble (nextPage, argCurrentPage, argImage, 0.2f);
+								argCurrentPage = nextPage;
 							} else {
 								argMenuTransform.DOAnchorPosX (-_screenSize.x * argCurrentPage, 0.2f);
 							}
 						} else {
 							argMenuTransform.DOAnchorPosX (-_screenSize.x * argCurrentPage, 0.2f);
-							if (_tempPage == argCurrentPage) {
+							if (_pageAtTouchStart == argCurrentPage) {
 								resizeBubble (argCurrentPage, argCurrentPage, argImage, 0.2f);
 							}
 						}
@@ -1630,7 +1625,7 @@ public class MenuManager : MonoBehaviour {
 				case Gestures.GestureFailed:
 					if (!DOTween.IsTweening (argMenuTransform)) {
 						argMenuTransform.DOAnchorPosX (-_screenSize.x * argCurrentPage, 0.2f);
-						if (_tempPage == argCurrentPage) {
+						if (_pageAtTouchStart == argCurrentPage) {
 							resizeBubble (argCurrentPage, argCurrentPage, argImage, 0.2f);
 						}
 					}
@@ -1638,7 +1633,7 @@ public class MenuManager : MonoBehaviour {
 			}
 		} else {
 			_eventSystem.enabled = true;
-			_tempPage = argCurrentPage;
+			_pageAtTouchStart = argCurrentPage;
 		}
 	}
 
@@ -1649,7 +1644,7 @@ public class MenuManager : MonoBehaviour {
 	private void changeTouchEvent () {
 		switch (_currentMenu.name) {
 			case "Main Menu":
-				touchEvent = playMenu;
+				touchEvent = mainMenuTouch;
 				break;
 			case "Mode Select Menu":
 				touchEvent = modeSelectTouch;
@@ -1664,7 +1659,7 @@ public class MenuManager : MonoBehaviour {
 				touchEvent = skinPreviewTouch;
 				break;
 			case "Creator Stage Menu":
-				touchEvent = creatorStageMenu;
+				touchEvent = creatorStageTouch;
 				break;
 			default:
 				touchEvent = null;
@@ -1672,7 +1667,7 @@ public class MenuManager : MonoBehaviour {
 		}
 	}
 
-	private void creatorStageMenu () {
+	private void creatorStageTouch () {
 		if (_viewingBoard) {
 			if (Input.GetKeyDown (KeyCode.Escape)) {
 				CloseChooseStageBoard ();
@@ -1685,13 +1680,13 @@ public class MenuManager : MonoBehaviour {
 	/// This handles main menu input. While credits are open, the text wraps from top to bottom and
 	/// scrolls by drag, fling or idle drift.
 	/// </summary>
-	private void playMenu () {
+	private void mainMenuTouch () {
 		if (_viewingBoard) {
 			if (Input.GetKeyDown (KeyCode.Escape)) {
 				CloseCredits ();
 				return;
 			}
-			Gestures _gestures = TouchScript.Instance.Gesture;
+			Gestures gesture = TouchScript.Instance.Gesture;
 			Vector2 _currentPosition = Vector2.zero;
 			RectTransform _transform = _creditsTextContent.rectTransform;
 			if (_transform.anchoredPosition.y >= _transform.sizeDelta.y) {
@@ -1699,12 +1694,12 @@ public class MenuManager : MonoBehaviour {
 			} else if (_transform.anchoredPosition.y <= -_creditsBoard.sizeDelta.y) {
 				_transform.anchoredPosition = new Vector2 (_transform.anchoredPosition.x, _transform.sizeDelta.y);
 			}
-			switch (_gestures) {
+			switch (gesture) {
 				case Gestures.Tap:
 					if (_velocity != Vector2.zero) {
 						// A tap brakes fast. Velocity is multiplied by 0.0005 per second, so it
 						// falls below 50 almost at once.
-						TouchScript.Instance.DecelarateVelocity (0.0005f);
+						TouchScript.Instance.DecelerateVelocity (0.0005f);
 						float averagedrag = 0.0005f;
 						_velocity.y *= Mathf.Pow (averagedrag, Time.unscaledDeltaTime);
 						if (Mathf.Abs (_velocity.y) <= 50) {
@@ -1723,7 +1718,7 @@ public class MenuManager : MonoBehaviour {
 				case Gestures.Nothing:
 					_eventSystem.enabled = true;
 					if (_velocity != Vector2.zero) {
-						TouchScript.Instance.DecelarateVelocity (_decelerationRate);
+						TouchScript.Instance.DecelerateVelocity (_decelerationRate);
 						// This is frame-rate independent decay. With the default of 0.135,
 						// velocity drops to about 13.5% per second.
 						_velocity.y *= Mathf.Pow (_decelerationRate, Time.unscaledDeltaTime);
@@ -1739,13 +1734,12 @@ public class MenuManager : MonoBehaviour {
 					}
 					break;
 				default:
-					if (_gestures == Gestures.Swipe || _gestures == Gestures.GestureFailed) {
+					if (gesture == Gestures.Swipe || gesture == Gestures.GestureFailed) {
 						_eventSystem.enabled = true;
-						Vector2 temp = TouchScript.Instance.CurrentVelocity;
+						Vector2 swipeVelocity = TouchScript.Instance.CurrentVelocity;
 						// Swipe velocity is in screen fractions, so it is scaled to pixels. Speeds
 						// of 50 or less are treated as none.
-						Vector2 newTemp = new Vector2 (temp.x * _screenSize.x, temp.y * _screenSize.y);
-						_velocity = newTemp;
+						_velocity = new Vector2 (swipeVelocity.x * _screenSize.x, swipeVelocity.y * _screenSize.y);
 						if (Mathf.Abs (_velocity.y) <= 50) {
 							_velocity = Vector2.zero;
 						}
@@ -1790,7 +1784,7 @@ public class MenuManager : MonoBehaviour {
 	}
 
 	private void themeTouch () {
-		movePage (ref _skinSelectCurrentPage, _skinSelectPageSize, _skinSelectTransform, _skinPageImage);
+		movePage (ref _skinSelectCurrentPage, _skinSelectLastPage, _skinSelectTransform, _skinPageImage);
 	}
 
 	public void chooseSkin (SkinType argSkin) {
@@ -1825,22 +1819,22 @@ public class MenuManager : MonoBehaviour {
 	/// </summary>
 	private void changeSkinPage (Gestures argGestures, float argAxisX) {
 		if (argGestures != Gestures.Nothing && _eventSystem.enabled && !_isLoading) {
-			SkinType tempMode = _skinType;
-			tempMode--;
-			SkinType tempMode2 = _skinType;
-			tempMode2++;
-			if (tempMode < 0) {
-				tempMode = SkinType.Default;
+			SkinType previousSkin = _skinType;
+			previousSkin--;
+			SkinType nextSkin = _skinType;
+			nextSkin++;
+			if (previousSkin < 0) {
+				previousSkin = SkinType.Default;
 			}
-			if (tempMode2 == SkinType.Last) {
-				tempMode2--;
+			if (nextSkin == SkinType.Last) {
+				nextSkin--;
 			}
 			switch (argGestures) {
 				case Gestures.Swipe:
 					if (argAxisX == -1f) {
-						GoToPage (tempMode2);
+						GoToPage (nextSkin);
 					} else if (argAxisX == 1f) {
-						GoToPage (tempMode);
+						GoToPage (previousSkin);
 					}
 					break;
 			}
@@ -1886,9 +1880,9 @@ public class MenuManager : MonoBehaviour {
 	/// </summary>
 	public void UnlockSkin (SkinType argSkin) {
 		if (_currentMenu == _skinPreviewMenu) {
-			int currentSkin = (int) argSkin;
-			_skinButton[currentSkin].IsLocked = false;
-			_skinButton[currentSkin].Title = argSkin.GetSkinName ();
+			int skinIndex = (int) argSkin;
+			_skinButton[skinIndex].IsLocked = false;
+			_skinButton[skinIndex].Title = argSkin.GetSkinName ();
 			_eventSystem.enabled = false;
 			changeCurrentSkinCheck ();
 			setProgressBar ();
@@ -1896,7 +1890,7 @@ public class MenuManager : MonoBehaviour {
 			seq.SetId ("Loading");
 			seq.Append (_popUpNotificationTransform.DOScale (new Vector3 (0, 0, 1), 0.1f).SetEase (Ease.OutQuad));
 			seq.Append (_blackScreen.DOFade (0, 0.2f).SetEase (Ease.OutFlash));
-			_skinPreviewParts.previewSequence (seq, argSkin, _skinButton[currentSkin].IsLocked, true);
+			_skinPreviewParts.previewSequence (seq, argSkin, _skinButton[skinIndex].IsLocked, true);
 			seq.AppendCallback (() => {
 				_skinType = argSkin;
 				_eventSystem.enabled = true;
@@ -1919,24 +1913,24 @@ public class MenuManager : MonoBehaviour {
 
 	private void ChangeModePage (Gestures argGestures, float argAxisX) {
 		if (argGestures != Gestures.Nothing && _eventSystem.enabled) {
-			Modes tempMode = DataManager.Instance.StageData.StageMode;
-			tempMode--;
-			Modes tempMode2 = DataManager.Instance.StageData.StageMode;
-			tempMode2++;
+			Modes previousMode = DataManager.Instance.StageData.StageMode;
+			previousMode--;
+			Modes nextMode = DataManager.Instance.StageData.StageMode;
+			nextMode++;
 			// Casting -1 to Modes still compares below 0, so decrementing the first mode is
 			// clamped.
-			if (tempMode < 0) {
-				tempMode = Modes.KingsPloyS;
+			if (previousMode < 0) {
+				previousMode = Modes.KingsPloyS;
 			}
-			if (tempMode2 == Modes.Daily) {
-				tempMode2--;
+			if (nextMode == Modes.Daily) {
+				nextMode--;
 			}
 			switch (argGestures) {
 				case Gestures.Swipe:
 					if (argAxisX == -1f) {
-						GoToPage (tempMode2);
+						GoToPage (nextMode);
 					} else if (argAxisX == 1f) {
-						GoToPage (tempMode);
+						GoToPage (previousMode);
 					}
 					break;
 			}
@@ -1985,7 +1979,7 @@ public class MenuManager : MonoBehaviour {
 				seq.AppendCallback (() => {
 					// The flip direction comes from the mode's integer order, read before
 					// ChangeMode updates it.
-					if ((int) argModes > (int) DataManager.Instance.StageData.StageMode) {
+					if (argModes > DataManager.Instance.StageData.StageMode) {
 						_bookAnim.SetTrigger ("FlipNext");
 					} else {
 						_bookAnim.SetTrigger ("FlipPrev");
@@ -2026,7 +2020,7 @@ public class MenuManager : MonoBehaviour {
 	private void stageSelectTouch () {
 		// Modes with no levels do not respond to paging.
 		if (_maxLevel != 0) {
-			movePage (ref _stageCurrentPage, _stageSelectPageSize, _stageSelectTransform, _stagePageImage);
+			movePage (ref _stageCurrentPage, _stageSelectLastPage, _stageSelectTransform, _stagePageImage);
 		}
 	}
 }

@@ -72,7 +72,7 @@ public class TouchScript
         get { return _direction.y; }
     }
     //Methods Or Procedures here:
-    public void DecelarateVelocity(float argDecelerationRate)
+    public void DecelerateVelocity(float argDecelerationRate)
     {
         for (int i = 0; i < 2; i++)
         {
@@ -162,9 +162,7 @@ public class TouchScript
                     _holdTime += Time.deltaTime;
 
                     //No delta position.
-                    targetVelocity = Vector2.zero;
-
-                    _velocity = Vector2.Lerp(_velocity, targetVelocity, Time.unscaledDeltaTime * 10f);
+                    _velocity = Vector2.Lerp(_velocity, Vector2.zero, Time.unscaledDeltaTime * 10f);
                     if (_holdTime > 0.3f)
                         _gesture = Gestures.Hold;
 
