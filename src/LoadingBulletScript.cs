@@ -18,12 +18,12 @@ public class LoadingBulletScript : MonoBehaviour {
 
 	private void OnEnable () {
 		// Slot positions are copied first, so every dot snaps to the slot with its index.
-		List<Vector3> temp = new List<Vector3> ();
+		List<Vector3> slotPositions = new List<Vector3> ();
 		foreach (Transform pos in _ballPos) {
-			temp.Add (pos.position);
+			slotPositions.Add (pos.position);
 		}
 		for (int i = 0; i < _ball.Count; i++) {
-			_ball[i].position = temp[i];
+			_ball[i].position = slotPositions[i];
 		}
 		StartAnimation ();
 	}
@@ -38,18 +38,17 @@ public class LoadingBulletScript : MonoBehaviour {
 		for (int j = 0; j < _ball.Count + 1; j++) {
 			if (j == _ball.Count) {
 				seq.AppendCallback (() => {
-					int temp = _ballPos.Count;
 					Vector3 tempPos = _ballPos[0].position;
-					for (int i = temp - 1; i >= 0; i--) {
+					for (int i = _ballPos.Count - 1; i >= 0; i--) {
 						Vector3 pos = _ballPos[i].position;
 						_ballPos[i].position = tempPos;
 						tempPos = pos;
 					}
 				});
 			} else {
-				int temp = j + 1;
-				temp = Mathf.Clamp (temp, 0, _ball.Count);
-				for (int i = 0; i < temp; i++) {
+				int movingCount = j + 1;
+				movingCount = Mathf.Clamp (movingCount, 0, _ball.Count);
+				for (int i = 0; i < movingCount; i++) {
 					// _ballPos needs one more entry than _ball, since dot i moves to slot i + 1. A
 					// step's first move starts after the step before; the others join it.
 					Tween move = _ball[i].DOMove (_ballPos[i + 1].position, 0.2f);

@@ -42,13 +42,13 @@ public partial class ModeContentParameter : MonoBehaviour
     //잠금 기준에 따른 버튼 상태 제어하는 메서드
     public void CheckButton()
     {
-        Modes currentIndex = DataManager.Instance.StageData.StageMode;
+        Modes prevIndex = DataManager.Instance.StageData.StageMode;
         Modes nextIndex = DataManager.Instance.StageData.StageMode;
         _next.interactable = true;
         _prev.interactable = true;
 
         // These are only neighbour probes; StageMode itself is not changed.
-        currentIndex--;
+        prevIndex--;
         nextIndex++;
 
         // Modes at or after Daily cannot be reached by browsing, so the next button stops at the
@@ -58,7 +58,7 @@ public partial class ModeContentParameter : MonoBehaviour
             _next.interactable = false;
         }
 
-        if (currentIndex < 0)
+        if (prevIndex < 0)
         {
             _prev.interactable = false;
         }

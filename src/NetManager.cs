@@ -149,12 +149,12 @@ public class NetManager : MonoBehaviour
 
         if (stagesData != "2" && HaveCheckedWebVersion)
         {
-            string[] OneStage = stagesData.Split(new string[] { "##" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] stageEntries = stagesData.Split(new string[] { "##" }, StringSplitOptions.RemoveEmptyEntries);
             DataManager.Instance.CreatorStagesData.Clear();
-            for (int i=0;i< OneStage.Length;i++)
+            for (int i=0;i< stageEntries.Length;i++)
             {
                 CreatorStageData newStageData = new CreatorStageData();
-                newStageData.SerializeStageData(OneStage[i]);
+                newStageData.SerializeStageData(stageEntries[i]);
                 DataManager.Instance.CreatorStagesData.Add(newStageData);
             }
         }
@@ -164,12 +164,11 @@ public class NetManager : MonoBehaviour
 
     IEnumerator saveStageData(string argID,string argStageData,Modes argModes ,Action<bool> argIsDone, Action<SubmitStatus> argSubmitStatus)
     {
-        SubmitStatus SubmitStatus = global::SubmitStatus.None;
+        SubmitStatus result = SubmitStatus.None;
         argIsDone(false);
         yield return StartCoroutine(login());
 
-        bool canSubmit = false;
-        canSubmit = GoogleAPIManager.Instance.HaveAuthenticated;
+        bool canSubmit = GoogleAPIManager.Instance.HaveAuthenticated;
 
         if (canSubmit)
         {
@@ -183,12 +182,12 @@ public class NetManager : MonoBehaviour
             {
                 submitStatus = content;
             }, submitForm));
-            SubmitStatus = int.TryParse(submitStatus, out int status) ? (SubmitStatus)status : global::SubmitStatus.Failed;
+            result = int.TryParse(submitStatus, out int status) ? (SubmitStatus)status : SubmitStatus.Failed;
         }
         else {
-            SubmitStatus = global::SubmitStatus.Failed;
+            result = SubmitStatus.Failed;
         }
-        argSubmitStatus(SubmitStatus);
+        argSubmitStatus(result);
 
         argIsDone(true);
     }
@@ -198,13 +197,12 @@ public class NetManager : MonoBehaviour
     /// </summary>
     IEnumerator rateStage(bool argLike,Action<bool> argIsDone, Action<SubmitStatus> argSubmitStatus)
     {
-        SubmitStatus SubmitStatus = global::SubmitStatus.None;
+        SubmitStatus result = SubmitStatus.None;
         argIsDone(false);
 
         yield return StartCoroutine(login());
 
-        bool canSubmit = false;
-        canSubmit = GoogleAPIManager.Instance.HaveAuthenticated;
+        bool canSubmit = GoogleAPIManager.Instance.HaveAuthenticated;
 
         if (canSubmit)
         {
@@ -226,14 +224,14 @@ public class NetManager : MonoBehaviour
                 {
                     submitStatus = content;
                 }, submitForm));
-                SubmitStatus = int.TryParse(submitStatus, out int status) ? (SubmitStatus)status : global::SubmitStatus.Failed;
+                result = int.TryParse(submitStatus, out int status) ? (SubmitStatus)status : SubmitStatus.Failed;
             }
         }
         else {
-            SubmitStatus = global::SubmitStatus.Failed;
+            result = SubmitStatus.Failed;
         }
 
-        argSubmitStatus(SubmitStatus);
+        argSubmitStatus(result);
 
         argIsDone(true);
         yield return null;

@@ -22,11 +22,11 @@ public class PieceParameter : MonoBehaviour
     [SerializeField] private TileType _tileType;
     [SerializeField] private bool _isInfinity;
     [SerializeField] private int _limit;
-    private Button _sprite;
+    private Button _button;
     private TextMeshProUGUI _limitText;
 
     public Image Sprite
-    { get { return _sprite.image; } }
+    { get { return _button.image; } }
     public ChoiceTypes ChoiceType
     { get { return _choiceType; } }
     public CharacterTypes CharacterType
@@ -40,7 +40,7 @@ public class PieceParameter : MonoBehaviour
 
     private void Awake()
     {
-        _sprite = GetComponent<Button>();
+        _button = GetComponent<Button>();
         switch (_choiceType)
         {
             case ChoiceTypes.Piece:
@@ -67,13 +67,13 @@ public class PieceParameter : MonoBehaviour
                     {
                         // SpriteList holds each set as a block of ten ordered by CharacterTypes,
                         // e.g. set 10 with CharacterType 3 reads entry 13.
-                        _sprite.image.sprite = DataManager.Instance.SpriteList[textureIndex + (int)CharacterType];
+                        _button.image.sprite = DataManager.Instance.SpriteList[textureIndex + (int)CharacterType];
                     }
                     else
                     {
-                        _sprite.image.sprite = DataManager.Instance.StarSprite;
+                        _button.image.sprite = DataManager.Instance.StarSprite;
                     }
-                    _sprite.image.SetNativeSize();
+                    _button.image.SetNativeSize();
                     break;
                 }
             case ChoiceTypes.Tile:
@@ -124,8 +124,8 @@ public class PieceParameter : MonoBehaviour
     public void DisablePiece()
     {
         // Greys the slot and stops it from taking raycasts so it cannot be clicked.
-        _sprite.image.color = new Color32(100, 100, 100, 255);
-        _sprite.image.raycastTarget = false;
+        _button.image.color = new Color32(100, 100, 100, 255);
+        _button.image.raycastTarget = false;
     }
 
     //사용가능 상태로 설정
@@ -134,8 +134,8 @@ public class PieceParameter : MonoBehaviour
         if (_limit == 0)
             return;
 
-        _sprite.image.color = Color.white;
-        _sprite.image.raycastTarget = true;
+        _button.image.color = Color.white;
+        _button.image.raycastTarget = true;
     }
 
     //텍스트 값 설정

@@ -28,16 +28,16 @@ public partial class SettingButton : MonoBehaviour
 	public void Awake()
 	{
 		_setting = GetComponent<CanvasGroup>();
-		int sizeX = (int) Camera.main.pixelWidth;
+		int sizeX = Camera.main.pixelWidth;
 		// A pixel width of 364 is treated as 405 when computing the pivot.
 		if (sizeX == 364) sizeX = 405;
 		_duration = 0.25f;
 		_startTween = false;
-		_themSlider = _setting.transform.GetComponentsInChildren<Slider> () [2];
+		_themeSlider = _setting.transform.GetComponentsInChildren<Slider> () [2];
 		_isTween = false;
 		// This moves the pivot right by the description width as a fraction of the screen, plus
 		// 0.0185. For example, 110 / 405 + 0.0185 is about 0.29.
-		GetComponent<RectTransform> ().pivot = new Vector2 (0 + _buttonDescriptionWidth / sizeX + 0.0185f, 0);
+		GetComponent<RectTransform> ().pivot = new Vector2 (_buttonDescriptionWidth / sizeX + 0.0185f, 0);
 		_transform = GetComponent<RectTransform> ();
 		_originalPos = _transform.anchoredPosition.x;
 		isOpened = false;

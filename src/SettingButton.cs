@@ -69,7 +69,7 @@ public partial class SettingButton : MonoBehaviour {
     private float _duration;
     private float _buttonWidth;
     private RectTransform _transform;
-    private Slider _themSlider;
+    private Slider _themeSlider;
 
     private void OnEnable () {
         _title.text = DataManager.Instance.TextList["TXT1910"];
@@ -148,30 +148,29 @@ public partial class SettingButton : MonoBehaviour {
         DataManager.Instance.SaveSoundData ();
     }
 
-    public void tweenSetting (float size, float _duration, bool flag) {
+    public void tweenSetting (float targetX, float duration, bool keepActive) {
         Sequence seq = DOTween.Sequence ();
         seq.SetId ("Setting");
         // OnComplete is set on the sequence, not the tween. Closing deactivates the panel only
-        // when flag is false.
-        seq.Append (_transform.DOAnchorPos (new Vector2 (size, _transform.anchoredPosition.y), _duration)).OnComplete (() => 
+        // when keepActive is false.
+        seq.Append (_transform.DOAnchorPos (new Vector2 (targetX, _transform.anchoredPosition.y), duration)).OnComplete (() => 
         {
-            if (!flag) _setting.gameObject.SetActive (false);
+            if (!keepActive) _setting.gameObject.SetActive (false);
             _setting.blocksRaycasts = true;
         });
     }
 
     private void themeSlider () {
-        GameObject colliderChildren = this.transform.GetChild (0).gameObject;
         // This maps a 0 to 1 slider to five themes in steps of 0.2.
-        if (_themSlider.value <= 0.2f) {
+        if (_themeSlider.value <= 0.2f) {
             ThemeManager.Instance.CurrentTheme = 0;
-        } else if (_themSlider.value <= 0.4f) {
+        } else if (_themeSlider.value <= 0.4f) {
             ThemeManager.Instance.CurrentTheme = 1;
-        } else if (_themSlider.value <= 0.6f) {
+        } else if (_themeSlider.value <= 0.6f) {
             ThemeManager.Instance.CurrentTheme = 2;
-        } else if (_themSlider.value <= 0.8f) {
+        } else if (_themeSlider.value <= 0.8f) {
             ThemeManager.Instance.CurrentTheme = 3;
-        } else if (_themSlider.value <= 1f) {
+        } else if (_themeSlider.value <= 1f) {
             ThemeManager.Instance.CurrentTheme = 4;
         }
     }
@@ -201,22 +200,20 @@ public partial class SettingButton : MonoBehaviour {
 
         // Disabled buttons get red label text and a red disabled tint at 40% alpha.
         if (!_undo.interactable) {
-            Color temp = new Color32 (255, 141, 141, 255);
-            _undoText.color = temp;
-            float fade = 0.4f;
-            ColorBlock colorTemp = _undo.colors;
-            temp.a = fade;
-            colorTemp.disabledColor = temp;
-            _undo.colors = colorTemp;
+            Color disabledRed = new Color32 (255, 141, 141, 255);
+            _undoText.color = disabledRed;
+            ColorBlock colors = _undo.colors;
+            disabledRed.a = 0.4f;
+            colors.disabledColor = disabledRed;
+            _undo.colors = colors;
         }
         if (!_hint.interactable) {
-            Color temp = new Color32 (255, 141, 141, 255);
-            _hintText.color = temp;
-            float fade = 0.4f;
-            ColorBlock colorTemp = _hint.colors;
-            temp.a = fade;
-            colorTemp.disabledColor = temp;
-            _hint.colors = colorTemp;
+            Color disabledRed = new Color32 (255, 141, 141, 255);
+            _hintText.color = disabledRed;
+            ColorBlock colors = _hint.colors;
+            disabledRed.a = 0.4f;
+            colors.disabledColor = disabledRed;
+            _hint.colors = colors;
         }
 
     }

@@ -25,7 +25,7 @@ public partial class SkinPreviewParameter : MonoBehaviour
 	[SerializeField]
 	private Button _buyButton;
 
-	private SkinType _choosedSkin;
+	private SkinType _chosenSkin;
 	private bool _isLocked;
 
 	private string moneyFormat;
@@ -38,7 +38,7 @@ public partial class SkinPreviewParameter : MonoBehaviour
 	public void changePiece(SkinType argSkin,bool argLock)
 	{
 
-		_choosedSkin = argSkin;
+		_chosenSkin = argSkin;
 		_isLocked = argLock;
 		Sprite[] nextSprite = DataManager.Instance.SpritesList[(int)argSkin];
 
@@ -75,12 +75,12 @@ public partial class SkinPreviewParameter : MonoBehaviour
 		changePiece(DataManager.Instance.Skin, false);
 	}
 	/// <summary>
-	/// The page-flip direction compares against _choosedSkin, so it must run in the callback before
+	/// The page-flip direction compares against _chosenSkin, so it must run in the callback before
 	/// changePiece replaces that value.
 	/// </summary>
 	public void previewSequence(Sequence argSeq, SkinType argSkin,bool argLock , bool isUnlock = false)
 	{
-		string temp;
+		string buttonLabel;
 		argSeq.AppendInterval(0.2f);
 		foreach (var item in _pieceSprite)
 		{
@@ -89,10 +89,10 @@ public partial class SkinPreviewParameter : MonoBehaviour
 		}
 		argSeq.Join(_title.DOFade(0, 0.2f));
 		argSeq.AppendCallback(()=> {
-			if (argSkin > _choosedSkin) {
+			if (argSkin > _chosenSkin) {
 				_book.SetTrigger("FlipNext");
 			}
-			else if(argSkin<_choosedSkin){
+			else if(argSkin<_chosenSkin){
 				_book.SetTrigger("FlipPrev");
 			}
 			DataManager.Instance.PlayAudio("PageFlip");
@@ -119,15 +119,15 @@ public partial class SkinPreviewParameter : MonoBehaviour
 		// Locked skins show the store price, unlocked ones the change label.
 		if (argLock) {
 			string ID = IAPManager.Instance.GetID(argSkin);
-			temp = IAPManager.Instance.GetPrice(ID);
+			buttonLabel = IAPManager.Instance.GetPrice(ID);
 		}
 		else {
-			temp = DataManager.Instance.TextList["TXT0220"];
+			buttonLabel = DataManager.Instance.TextList["TXT0220"];
 		}
 		// While the button is disabled it is hidden, so the text is swapped at once with no
 		// animation.
 		if (!_buyButton.interactable) {
-			_buyButtonText.text = temp;
+			_buyButtonText.text = buttonLabel;
 		}
 
 		if (argSkin == DataManager.Instance.Skin)
@@ -146,10 +146,10 @@ public partial class SkinPreviewParameter : MonoBehaviour
 			}
 			// Shrinks the label, swaps the text at the bottom, then grows it back, only when the
 			// text actually changes.
-			if (temp!=_buyButtonText.text) {
+			if (buttonLabel!=_buyButtonText.text) {
 				argSeq.Join(_buyButtonText.rectTransform.DOScale(Vector3.zero, 0.1f).SetEase(Ease.InBack).OnComplete(
 					() => {
-						_buyButtonText.text = temp;
+						_buyButtonText.text = buttonLabel;
 					}));
 				argSeq.Append(_buyButtonText.rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.OutBack));
 			}
@@ -159,7 +159,7 @@ public partial class SkinPreviewParameter : MonoBehaviour
 	public void openBookSequence(Sequence argSeq)
 	{
 		_title.color = new Color(1, 1, 1, 0);
-		_title.text = string.Format(skinFormat, _choosedSkin.GetSkinName());
+		_title.text = string.Format(skinFormat, _chosenSkin.GetSkinName());
 		if (_isLocked) {
 			_title.text = string.Format(skinFormat, "???");
 		}
@@ -187,8 +187,8 @@ public partial class SkinPreviewParameter : MonoBehaviour
 		DOTween.Kill(_nextButton.image);
 		DOTween.Kill(_prevButton.image);
 
-		SkinType NextSkin = _choosedSkin;
-		SkinType PrevSkin = _choosedSkin;
+		SkinType NextSkin = _chosenSkin;
+		SkinType PrevSkin = _chosenSkin;
 
 		_nextButton.interactable = true;
 		_prevButton.interactable = true;
@@ -227,7 +227,7 @@ public partial class SkinPreviewParameter : MonoBehaviour
 	/// </summary>
 	public void changeButton()
 	{
-		if (_choosedSkin == DataManager.Instance.Skin)
+		if (_chosenSkin == DataManager.Instance.Skin)
 		{
 			_buyButton.interactable = false;
 			_buyButtonGroup.alpha = 0;
@@ -239,7 +239,7 @@ public partial class SkinPreviewParameter : MonoBehaviour
 
 		}
 		if (_isLocked) {
-			string ID = IAPManager.Instance.GetID(_choosedSkin);
+			string ID = IAPManager.Instance.GetID(_chosenSkin);
 			_buyButtonText.text = IAPManager.Instance.GetPrice(ID);
 		}
 		else {

@@ -240,8 +240,7 @@ public class TitleManager : MonoBehaviour {
 		}
 		// The fill tweens to the stage's width. Mathf.Lerp(0.01, 0, 0.2) is a constant 0.008-second
 		// duration.
-		Vector2 temp = new Vector2 (_loadingSize / _density, _barFill.sizeDelta.y);
-		_barFill.DOSizeDelta (temp, Mathf.Lerp (0.01f, 0, 0.2f));
+		_barFill.DOSizeDelta (new Vector2 (_loadingSize / _density, _barFill.sizeDelta.y), Mathf.Lerp (0.01f, 0, 0.2f));
 	}
 
 	public void Touch () {
