@@ -92,9 +92,9 @@ public class AnalyticsManager : MonoBehaviour
             new Parameter("StageID", stage),
             new Parameter("Get_star", isStar),
             new Parameter("Duration", duration),
-            new Parameter("Undo_Count", (long)undoCount),
-            new Parameter("Hint_Count", (long)hintCount),
-            new Parameter("Restart_Count", (long)restartCount)
+            new Parameter("Undo_Count", undoCount),
+            new Parameter("Hint_Count", hintCount),
+            new Parameter("Restart_Count", restartCount)
         };
 
         // The mode string is also the event name, so each mode logs as its own event.

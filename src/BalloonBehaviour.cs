@@ -9,8 +9,8 @@ using UnityEngine;
 public class BalloonBehaviour : MonoBehaviour
 {
     [SerializeField] private Sprite[] _balloonSprites;
-    private int _max, _offset;
-    private float _x, _yCanvasPos;
+    private int _max, _sideSign;
+    private float _xCanvasPos, _yCanvasPos;
     private TextMeshProUGUI _text;
     private RectTransform _canvasRect, _textRect;
     private SpriteRenderer _sprite;
@@ -50,14 +50,14 @@ public class BalloonBehaviour : MonoBehaviour
             {
                 _sprite.flipX = false;
                 // Starts at 0 until a side is set, so the canvas sits centred at x 0 before then.
-                _offset = 1;
+                _sideSign = 1;
             }
             else
             {
                 _sprite.flipX = true;
-                _offset = -1;
+                _sideSign = -1;
             }
-            _canvasRect.anchoredPosition = new Vector2(_x * _offset, _yCanvasPos);
+            _canvasRect.anchoredPosition = new Vector2(_xCanvasPos * _sideSign, _yCanvasPos);
         }
     }
 
@@ -70,25 +70,25 @@ public class BalloonBehaviour : MonoBehaviour
                 case BalloonTypes.Small:
                     // Small on the left: anchored at (0.536, 0.444); on the right x becomes
                     // -0.536.
-                    _x = 0.536f;
+                    _xCanvasPos = 0.536f;
                     _yCanvasPos = 0.444f;
-                    _canvasRect.anchoredPosition = new Vector2(_x * _offset, _yCanvasPos);
+                    _canvasRect.anchoredPosition = new Vector2(_xCanvasPos * _sideSign, _yCanvasPos);
                     SetSize = new Vector2(1.08f, 0.49f);
                     // Expects at least four sprites, using indices 3, 2 and 0; index 1 is never
                     // chosen here.
                     _sprite.sprite = _balloonSprites[3];
                     break;
                 case BalloonTypes.Medium:
-                    _x = 0.67f;
+                    _xCanvasPos = 0.67f;
                     _yCanvasPos = 0.56f;
-                    _canvasRect.anchoredPosition = new Vector2(_x * _offset, _yCanvasPos);
+                    _canvasRect.anchoredPosition = new Vector2(_xCanvasPos * _sideSign, _yCanvasPos);
                     SetSize = new Vector2(1.04f, 0.68f);
                     _sprite.sprite = _balloonSprites[2];
                     break;
                 case BalloonTypes.Big:
-                    _x = 0.57f;
+                    _xCanvasPos = 0.57f;
                     _yCanvasPos = 0.735f;
-                    _canvasRect.anchoredPosition = new Vector2(_x * _offset, _yCanvasPos);
+                    _canvasRect.anchoredPosition = new Vector2(_xCanvasPos * _sideSign, _yCanvasPos);
                     SetSize = new Vector2(1.29f, 0.9f);
                     _sprite.sprite = _balloonSprites[0];
                     break;

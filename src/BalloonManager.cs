@@ -265,14 +265,14 @@ public class BalloonManager : MonoBehaviour
 
             DataManager.Instance.PlayAudio("Pop");
 
-            Vector3 tilePos;
+            Vector3 screenPos;
 
             // 캐릭터가 스테이지 왼쪽 절반에 있으면
             if (argTilePos.x < DataManager.Instance.StageData.StageSize / 2)
             {
                 // A character on the left half gets the balloon on its right, using _offSet as is.
                 _balloon.SetSide = Side.Right;
-                tilePos = argCamera.WorldToScreenPoint(argTilePos + _offSet);
+                screenPos = argCamera.WorldToScreenPoint(argTilePos + _offSet);
             }
             else
             {
@@ -280,13 +280,13 @@ public class BalloonManager : MonoBehaviour
                 Vector3 tempOffset = _offSet;
                 // Mirrors the offset, so (0.5, 1, 0) becomes (-0.5, 1, 0).
                 tempOffset.x *= -1;
-                tilePos = argCamera.WorldToScreenPoint(argTilePos + tempOffset);
+                screenPos = argCamera.WorldToScreenPoint(argTilePos + tempOffset);
             }
 
             // Board camera world to screen, then screen to world on the UI camera, then into UI
             // camera local space. The screen z from the board camera is reused as the UI camera
             // distance.
-            Vector3 uiCoordinates = _UICamera.transform.InverseTransformPoint(_UICamera.ScreenToWorldPoint(tilePos));
+            Vector3 uiCoordinates = _UICamera.transform.InverseTransformPoint(_UICamera.ScreenToWorldPoint(screenPos));
             // A fixed depth replaces that z, so the sprite always sits at the same distance in
             // front of the UI camera.
             uiCoordinates.z = 1.6f;

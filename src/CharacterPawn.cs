@@ -57,8 +57,8 @@ public class CharacterPawn: Character
         if(isSearch == false) {
             // Killed without completing, so a pending transform cannot overwrite the restored
             // sprite later.
-            DG.Tweening.DOTween.Kill("Henshin",false);
-            DG.Tweening.DOTween.Kill("Particle",false);
+            DOTween.Kill("Henshin",false);
+            DOTween.Kill("Particle",false);
             Sprite.transform.localScale = Vector3.one;
             // Runs after doUndo refreshed ColorStartIndex; pawn job sprites sit 5 past the block
             // start, e.g. block 10 gives 15 plus the PawnTypes value.

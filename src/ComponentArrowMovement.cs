@@ -6,8 +6,7 @@ public class ComponentArrowMovement : MonoBehaviour {
     public float EndValue;
     void Start() {
         rt = GetComponent<RectTransform>();
-        Sequence _sequence = DOTween.Sequence();
         // Slides to EndValue over 0.8 s and back, looping forever.
-        _sequence.Append(rt.DOAnchorPosX(EndValue,0.8f).SetEase(Ease.InOutQuad)).SetLoops(-1,LoopType.Yoyo);
+        DOTween.Sequence().Append(rt.DOAnchorPosX(EndValue,0.8f).SetEase(Ease.InOutQuad)).SetLoops(-1,LoopType.Yoyo);
     }
 }

@@ -55,8 +55,7 @@ public class ParticleManager : MonoBehaviour {
         List<ParticleSystem> list;
         if (!_particlePool.ContainsKey(argPrefName))
         {
-            List<ParticleSystem> newList = new List<ParticleSystem>();
-            _particlePool.Add(argPrefName, newList);
+            _particlePool.Add(argPrefName, new List<ParticleSystem>());
         }
         list = _particlePool[argPrefName];
         for (int i = 0; i < list.Count; i++)

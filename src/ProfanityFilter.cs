@@ -30,7 +30,7 @@ public class ProfanityFilter : MonoBehaviour
 		// returns, spaces and blank lines from each asset.
 		DontDestroyOnLoad(gameObject);
 		_wordList = new List<string>();
-		string breakChar = string.Empty + (char)13;
+		string breakChar = "\r";
 		for (int n = 0; n < _profanityWordList.Count; n++)
 		{
 			string s = _profanityWordList[n].text.Replace(breakChar, string.Empty).Replace(" ", string.Empty).ToUpperInvariant();

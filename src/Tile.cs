@@ -110,11 +110,7 @@ public class Tile : MonoBehaviour
     /// <param name="argTileNeighbor"> Identifies the wanted neighbour or adjacent tile</param>
     public Tile GetTileNeighbour(TileNeighbours argTileNeighbor)
     {
-        Tile tile = null;
-
-        tile = _neighbor[(int)argTileNeighbor];
-
-        return tile;
+        return _neighbor[(int)argTileNeighbor];
     }
 
     /// <summary>

@@ -33,8 +33,7 @@ public class TilePortal : Tile
     /// </summary>
     protected override void Update()
     {
-        Vector3 temp = _portal.transform.eulerAngles + new Vector3(0, 0, _portalRotationSpeed * Time.deltaTime);
-        _portal.transform.eulerAngles = temp;
+        _portal.transform.eulerAngles = _portal.transform.eulerAngles + new Vector3(0, 0, _portalRotationSpeed * Time.deltaTime);
     }
 
     /// <summary>

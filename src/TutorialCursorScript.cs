@@ -153,9 +153,9 @@ public class TutorialCursorScript : MonoBehaviour {
             _sprite.DOFade(1, .5f).SetEase(Ease.InOutFlash);
             // Both loops share the ArrowMove id so one Kill stops them. They are not stored, so
             // changeText and closeBalloon cannot pause or restart them.
-            Sequence spriteChange = DOTween.Sequence();
-            spriteChange.SetId("ArrowMove");
-            spriteChange.AppendCallback(() => {
+            Sequence positionLoop = DOTween.Sequence();
+            positionLoop.SetId("ArrowMove");
+            positionLoop.AppendCallback(() => {
                 if(type == TutorialCommands.Undo)
                 {
                     transform.position = UndoPos.position;
@@ -165,7 +165,7 @@ public class TutorialCursorScript : MonoBehaviour {
                     transform.position = RestartPos.position;
                 }
                 });
-            spriteChange.SetLoops(-1, LoopType.Restart);
+            positionLoop.SetLoops(-1, LoopType.Restart);
             Sequence spriteLoop = DOTween.Sequence();
             spriteLoop.SetId("ArrowMove");
             spriteLoop.AppendCallback(() => { _sprite.sprite = _cursorSprites[0]; });
