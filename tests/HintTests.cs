@@ -37,8 +37,8 @@ public class HintTests
             session.Run("call GameManager.Hint;call GameManager.Hint");
             // The second tap shows the same capture again and spends nothing.
             Assert.Equal(4 - i, DataManager.Instance.HintLimit);
-            KeyValuePair<Character, Character> _capture = Field<List<KeyValuePair<Character, Character>>>("_hintLine")[0];
-            session.Run(Tap(_capture.Key.TilePosition) + Tap(_capture.Value.TilePosition) + "wait 1.5");
+            KeyValuePair<Character, Character> capture = Field<List<KeyValuePair<Character, Character>>>("_hintLine")[0];
+            session.Run(Tap(capture.Key.TilePosition) + Tap(capture.Value.TilePosition) + "wait 1.5");
         }
 
         Assert.True(Field<bool>("_isCleared"));

@@ -63,7 +63,7 @@ public class Session
         ProcessStartInfo info = new ProcessStartInfo("dotnet", $"\"{dll}\" {argPort} \"{argFile}\" {argVersion}") { RedirectStandardOutput = true, UseShellExecute = false };
         Process server = Process.Start(info);
         ManualResetEventSlim listening = new ManualResetEventSlim();
-        server.OutputDataReceived += (argSender, argLine) => listening.Set();
+        server.OutputDataReceived += (argSender, argEvent) => listening.Set();
         server.BeginOutputReadLine();
         Assert.True(listening.Wait(15000), "server did not start");
         return server;

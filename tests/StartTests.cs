@@ -171,14 +171,14 @@ public class StartTests
     public void LoadingDotsStepOneAfterAnotherAndTheSlotsGoRound()
     {
         Session session = new Session();
-        Func<string, float> x = argName => Engine.FindObject(argName).transform.position.x;
+        Func<string, float> positionX = argName => Engine.FindObject(argName).transform.position.x;
         // slots at 0, 20, 40 and 60; a step is 0.2 s: the first dot has moved on, the last not yet
         session.Run("wait 0.25");
-        Assert.Equal(20f, x("Ball 0"));
-        Assert.Equal(40f, x("Ball 2"));
+        Assert.Equal(20f, positionX("Ball 0"));
+        Assert.Equal(40f, positionX("Ball 2"));
         // five passes of three steps each turn the slots five places round
         session.Run("wait 3");
-        Assert.Equal(new[] { 20f, 40f, 60f, 0f }, Enumerable.Range(0, 4).Select(i => x("Slot " + i)));
+        Assert.Equal(new[] { 20f, 40f, 60f, 0f }, Enumerable.Range(0, 4).Select(i => positionX("Slot " + i)));
         session.AssertNoException();
     }
 

@@ -38,7 +38,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        // Set by the host when it presses a UI object (a press elsewhere clears it).
+        // Set by the host while it presses a UI object, and cleared after that press.
         public GameObject currentSelectedGameObject => _selected;
 
         public void SetSelectedGameObject(GameObject argSelected) { _selected = argSelected; }

@@ -9,7 +9,7 @@ namespace UnityEngine
         [SerializeField] private bool _blocksRaycasts = true;
 
         public float alpha { get { return _alpha; } set { _alpha = System.Math.Max(0f, System.Math.Min(1f, value)); } }
-        // False lets presses pass through the group's objects (the host honours it when it presses a UI object).
+        // False lets presses pass through the group's objects.
         public bool blocksRaycasts { get { return _blocksRaycasts; } set { _blocksRaycasts = value; } }
     }
 }

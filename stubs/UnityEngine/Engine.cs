@@ -43,19 +43,19 @@ namespace UnityEngine
         public static void Step(float argDelta = 1f / 60)
         {
             Time.Advance(argDelta);
-            foreach (var c in Live()) if (!c._started && c._awoken && c is MonoBehaviour m && m.isActiveAndEnabled)
+            foreach (var c in Live()) if (!c._started && c._awoken && c.isActiveAndEnabled)
                 {
                     c._started = true;
-                    if (Call(c, "Start") is IEnumerator routine) m.StartCoroutine(routine);
+                    if (Call(c, "Start") is IEnumerator routine) c.StartCoroutine(routine);
                 }
-            foreach (var c in Live()) if (c._started && ((MonoBehaviour)c).isActiveAndEnabled) Call(c, "Update");
+            foreach (var c in Live()) if (c._started && c.isActiveAndEnabled) Call(c, "Update");
             Coroutines.ResumeAll();
             foreach (var tick in FrameTick?.GetInvocationList() ?? new Delegate[0])
             {
                 try { ((Action<float, float>)tick)(Time.deltaTime, Time.unscaledDeltaTime); }
                 catch (Exception e) { Debug.LogException(e); }
             }
-            foreach (var c in Live()) if (c._started && ((MonoBehaviour)c).isActiveAndEnabled) Call(c, "LateUpdate");
+            foreach (var c in Live()) if (c._started && c.isActiveAndEnabled) Call(c, "LateUpdate");
             DestroyPending();
             Input.EndFrame();
             if (_pendingAsync != null)

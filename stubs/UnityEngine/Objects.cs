@@ -32,17 +32,17 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type argType) => Engine.FindAll(argType).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindAll(typeof(T)).Cast<T>().ToArray();
 
-        public static Object Instantiate(Object argOriginal) => Instantiater.Copy(argOriginal, null);
-        public static Object Instantiate(Object argOriginal, Transform argParent) => Instantiater.Copy(argOriginal, argParent);
+        public static Object Instantiate(Object argOriginal) => Instantiator.Copy(argOriginal, null);
+        public static Object Instantiate(Object argOriginal, Transform argParent) => Instantiator.Copy(argOriginal, argParent);
         public static Object Instantiate(Object argOriginal, Vector3 argPosition, Quaternion argRotation)
         {
-            var copy = Instantiater.Copy(argOriginal, null);
+            var copy = Instantiator.Copy(argOriginal, null);
             var t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
             if (t != null) { t.position = argPosition; t.rotation = argRotation; }
             return copy;
         }
-        public static T Instantiate<T>(T argOriginal) where T : Object => (T)Instantiater.Copy(argOriginal, null);
-        public static T Instantiate<T>(T argOriginal, Transform argParent) where T : Object => (T)Instantiater.Copy(argOriginal, argParent);
+        public static T Instantiate<T>(T argOriginal) where T : Object => (T)Instantiator.Copy(argOriginal, null);
+        public static T Instantiate<T>(T argOriginal, Transform argParent) where T : Object => (T)Instantiator.Copy(argOriginal, argParent);
     }
 
     public sealed class GameObject : Object
@@ -300,8 +300,7 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); }
                 catch (Exception e) { Debug.LogException(e); Finish(co); return; }
                 if (!moved) { co._stack.Pop(); continue; }
-                object y = top.Current;
-                switch (y)
+                switch (top.Current)
                 {
                     case WaitForSeconds w: float until = Time.time + w._seconds; co._waiting = () => Time.time < until; return;
                     case Coroutine other: co._waiting = () => !other._done; return;

@@ -173,7 +173,7 @@ namespace UnityEngine
         static object Parse(Type argType, string argValue, GameObject argRoot, string argFile, int argLine)
         {
             var inv = CultureInfo.InvariantCulture;
-            float[] F() => argValue.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, inv)).ToArray();
+            float[] Floats() => argValue.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, inv)).ToArray();
             if (argValue.StartsWith("@") && (argType == typeof(GameObject) || typeof(Component).IsAssignableFrom(argType)))
             {
                 var path = argValue.Substring(1).Trim('/');
@@ -184,18 +184,18 @@ namespace UnityEngine
             if (argType == typeof(bool)) return bool.Parse(argValue);
             if (argType.IsEnum) return Enum.Parse(argType, argValue, true);
             if (argType.IsPrimitive) return Convert.ChangeType(double.Parse(argValue, inv), argType, inv);
-            if (argType == typeof(Vector2)) { var v = F(); return new Vector2(v[0], v[1]); }
-            if (argType == typeof(Vector3)) { var v = F(); return new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0); }
+            if (argType == typeof(Vector2)) { var v = Floats(); return new Vector2(v[0], v[1]); }
+            if (argType == typeof(Vector3)) { var v = Floats(); return new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0); }
             if (argType == typeof(Color) || argType == typeof(Color32))
             {
                 Color c;
                 if (argValue.StartsWith("#"))
                 {
                     var hex = argValue.Substring(1);
-                    Func<int, float> b = i => i + 2 <= hex.Length ? Convert.ToInt32(hex.Substring(i, 2), 16) / 255f : 1;
-                    c = new Color(b(0), b(2), b(4), b(6));
+                    Func<int, float> channel = i => i + 2 <= hex.Length ? Convert.ToInt32(hex.Substring(i, 2), 16) / 255f : 1;
+                    c = new Color(channel(0), channel(2), channel(4), channel(6));
                 }
-                else { var v = F(); c = new Color(v[0], v[1], v[2], v.Length > 3 ? v[3] : 1); }
+                else { var v = Floats(); c = new Color(v[0], v[1], v[2], v.Length > 3 ? v[3] : 1); }
                 return argType == typeof(Color) ? c : (object)(Color32)c;
             }
             if (typeof(Object).IsAssignableFrom(argType)) return Resources.Load(argValue, argType);

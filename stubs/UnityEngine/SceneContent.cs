@@ -148,7 +148,7 @@ namespace UnityEngine
     // Instantiate: a deep copy of the object, its children and components with their field values;
     // references into the original's hierarchy point into the copy. Engine components keep all their
     // fields, the game's components their serialized ones; [Serializable] values are copied deeply.
-    static class Instantiater
+    static class Instantiator
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Assembly _engine = typeof(Object).Assembly;
