@@ -46,8 +46,7 @@ public class LoadingBulletScript : MonoBehaviour {
 					}
 				});
 			} else {
-				int movingCount = j + 1;
-				movingCount = Mathf.Clamp (movingCount, 0, _ball.Count);
+				int movingCount = Mathf.Clamp (j + 1, 0, _ball.Count);
 				for (int i = 0; i < movingCount; i++) {
 					// _ballPos needs one more entry than _ball, since dot i moves to slot i + 1. A
 					// step's first move starts after the step before; the others join it.
